@@ -1,0 +1,5 @@
+/// <summary>
+/// Empty class with no members.
+/// </summary>
+public class PlayModeTests {
+}
