@@ -6,7 +6,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using EpicSim3.Battle;
-using EpicSim3.Battle.Cards;
 using EpicSim3.Battle.SinglePlayer;
 
 [RequireComponent(typeof(NavMeshAgent)), RequireComponent(typeof(PhotonTransformView)), RequireComponent(typeof(PhotonAnimatorView)), RequireComponent(typeof(PhotonView))]
@@ -257,8 +256,7 @@ public class AiSpawnController : Photon.MonoBehaviour {
 			gameObject.GetComponent<Minion>().Data.Attack.AoeRange = values.Floats.RetListsValues(6, 0f);
 			gameObject.GetComponent<Minion>().Data.Attack.Projectile.Type = (ProjectileTypes)values.Integers.RetListsValues(0, 0);
 			gameObject.GetComponent<Minion>().Data.Attack.Projectile.Details = (ProjectileDetails)values.Integers.RetListsValues(1, 0);
-			// For minions the projectile speed is Floats 7, not 8 as for units.
-			gameObject.GetComponent<Minion>().Data.Attack.Projectile.TravelSpeed = values.Floats.RetListsValues(7, 0f);
+			gameObject.GetComponent<Minion>().Data.Attack.Projectile.TravelSpeed = values.Floats.RetListsValues(8, 0f);
 			if(PlayerInfos.Instance)
 			{
 				string Spawn = PlayerInfos.Instance.AllCards.RetSummon(gameObject.GetComponent<Minion>().Data.Id.ToString()).DataValue("SpawnAudio", string.Empty);

@@ -154,7 +154,7 @@ public class ArenaManager : MonoBehaviour
                 // An AI opponent starts only if this client is still alone in the room and the
                 // timer is still waiting. The room is first closed and hidden so no one can join
                 // mid-match.
-                if (My_Network.NetworkMethods.IsInRoom() && PhotonNetwork.room.PlayerCount == 1 && Timer.Instance.ThisGameState == Timer.GameStates.Waiting)
+                if (My_Network.NetworkMethods.IsInRoom() && PhotonNetwork.room.PlayerCount == 1 && Timer.Instance.ThisGameState == PublicEnums.GameState.Waiting)
                 {
                     isAiArmy = true;
                     PhotonNetwork.room.IsVisible = false;

@@ -223,7 +223,7 @@ public class Card_Values
     {   
         switch (deck_Manager.deckState)
         {
-            case DeckState.InUseSelectedCard:
+            case DeckState.SetSelectedCard:
                 SetSelectedCard(); 
                 break;
             
@@ -388,7 +388,7 @@ public class Card_Values
         {
             switch (deck_Manager.cardIsInside)
             {
-            case CardIsInside.NotBeingUsedCard:
+            case CardIsInside.SelectedCard:
                 // selectedCard is used without a null check, so this branch expects a selection to
                 // exist while a deck card is dragged.
                 deck_Manager.selectedCard.PauseUseStateTween();

@@ -701,18 +701,18 @@ public class Deck_Manager : MonoBehaviour {
         draggingCard = null;
     }
     /// <summary>
-    /// Cycles the sort mode Rarity -&gt; RarityDescending -&gt; EnergyCost -&gt; Rarity. It does
+    /// Cycles the sort mode RarityAscending -&gt; RarityDescending -&gt; EnergyCost -&gt; RarityAscending. It does
     /// not re-sort on its own.
     /// </summary>
     public void OrderByCardsChange() {
-        if (orderBy == OrderBy.Rarity) {
+        if (orderBy == OrderBy.RarityAscending) {
             orderBy = OrderBy.RarityDescending;
         }
         else if (orderBy == OrderBy.RarityDescending) {
             orderBy = OrderBy.EnergyCost;
         }
         else if (orderBy == OrderBy.EnergyCost) {
-            orderBy = OrderBy.Rarity;
+            orderBy = OrderBy.RarityAscending;
         }
     }
     /// <summary>
@@ -720,7 +720,7 @@ public class Deck_Manager : MonoBehaviour {
     /// order. Deck cards are never re-sorted, because their order is their slot order.
     /// </summary>
     public void OrderByCards() {
-        if (orderBy == OrderBy.Rarity) {
+        if (orderBy == OrderBy.RarityAscending) {
             CardsNotBeingUsed = CardsNotBeingUsed
                 .OrderBy(x => x.rarity)
                 .ThenBy(x => x.energyCost)

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using My_Network;
-using My_Xml_Functions;
 using My_General;
 using Doozy.Engine;
 

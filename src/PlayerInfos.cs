@@ -138,7 +138,7 @@ public partial class PlayerInfos : MonoBehaviour {
 		sendValues.Integers.Add(50);
 		sendValues.Integers.Add(0);
 		sendValues.Strings.Add("TrophyPoints");
-		PlayfabManager.Instance.AddCall("GetLeaderboard", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, andClear: true, andCache: false);
+		PlayfabManager.Instance.AddCall("GetLeaderboard", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, uniqueCall: true, Waiting: false);
 	}
 
 	void PlayfabLeaderboard(PlayFab.ServerModels.GetLeaderboardResult result) {
@@ -228,7 +228,7 @@ public partial class PlayerInfos : MonoBehaviour {
 			MessageValues sendValues = new MessageValues();
 			sendValues.Strings.Add("LastDailyCrateEarnedTime");
 			sendValues.Strings.Add(GetCurrentTime().ToString());
-			PlayfabManager.Instance.AddCall("UpdateUserData", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, andClear: false, andCache: false);
+			PlayfabManager.Instance.AddCall("UpdateUserData", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, uniqueCall: false, Waiting: false);
 
 			SendTimeDailyChest = false;
 		}
@@ -238,14 +238,14 @@ public partial class PlayerInfos : MonoBehaviour {
 		sendDataValues.Strings.Add(Key);
 		sendDataValues.Strings.Add(Value);
 		if(sendDataValues.Strings.Count >= 10) {
-			PlayfabManager.Instance.AddCall("UpdateUserData", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendDataValues, andClear: false, andCache: true);
+			PlayfabManager.Instance.AddCall("UpdateUserData", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendDataValues, uniqueCall: false, Waiting: true);
 			sendDataValues = new MessageValues();
 		}
 	}
 
 	public void SendData() {
 		if(sendDataValues.Strings.Count > 0) {
-			PlayfabManager.Instance.AddCall("UpdateUserData", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendDataValues, andClear: false, andCache: true);
+			PlayfabManager.Instance.AddCall("UpdateUserData", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendDataValues, uniqueCall: false, Waiting: true);
 			sendDataValues = new MessageValues();
 		}
 	}
@@ -357,7 +357,7 @@ public partial class PlayerInfos : MonoBehaviour {
 
 		if(!result.Data.ContainsKey("SelectedDeck")) {
 			AddDataValue("SelectedDeck", "0");
-			Ui_Manager.Instance.deck_Manager.LoadDeck(isCreating: false, 0);
+			Ui_Manager.Instance.deck_Manager.LoadDeck(animate: false, 0);
 			MyDeck.SelectedDeck = 0;
 		} else {
 			MyDeck.SelectedDeck = int.Parse(result.Data["SelectedDeck"].Value);
@@ -410,7 +410,7 @@ public partial class PlayerInfos : MonoBehaviour {
 			MessageValues sendValues = new MessageValues();
 			sendValues.Strings.Add("Deck " + (a + 1));
 			sendValues.Strings.Add(cardsId);
-			PlayfabManager.Instance.AddCall("UpdateUserData", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, andClear: false, andCache: false);
+			PlayfabManager.Instance.AddCall("UpdateUserData", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, uniqueCall: false, Waiting: false);
 		}
 	}
 
@@ -427,7 +427,7 @@ public partial class PlayerInfos : MonoBehaviour {
 		MessageValues sendValues = new MessageValues();
 		sendValues.Strings.Add("Deck " + (DeckIndex + 1));
 		sendValues.Strings.Add(cardsId);
-		PlayfabManager.Instance.AddCall("UpdateUserData", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, andClear: false, andCache: false);
+		PlayfabManager.Instance.AddCall("UpdateUserData", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, uniqueCall: false, Waiting: false);
 	}
 
 	void GotStatistics(GetPlayerStatisticsResult result) {
@@ -437,7 +437,7 @@ public partial class PlayerInfos : MonoBehaviour {
 			sendValues.Strings.Add("TrophyPoints");
 			sendValues.Integers.Add(0);
 			sendValues.Integers.Add(0);
-			PlayfabManager.Instance.AddCall("UpdatePlayerStatistics", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, andClear: false, andCache: true);
+			PlayfabManager.Instance.AddCall("UpdatePlayerStatistics", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, uniqueCall: false, Waiting: true);
 			MyStats.CratesUnlocked = 0;
 			MyStats.TrophyPoints = 0;
 		} else {
@@ -464,7 +464,7 @@ public partial class PlayerInfos : MonoBehaviour {
 			}
 
 			if(sendValues.Strings.Count > 0) {
-				PlayfabManager.Instance.AddCall("UpdatePlayerStatistics", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, andClear: false, andCache: true);
+				PlayfabManager.Instance.AddCall("UpdatePlayerStatistics", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, uniqueCall: false, Waiting: true);
 			}
 		}
 		Ui_Manager.Instance.SetTrophiesText(MyStats.TrophyPoints.ToString());
@@ -490,7 +490,7 @@ public partial class PlayerInfos : MonoBehaviour {
 				MyCards.AllCards.Add(TempCard);
 			}
 			if(sendValues.Strings.Count > 0) {
-				PlayfabManager.Instance.AddCall("GetItem", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, andClear: false, andCache: false);
+				PlayfabManager.Instance.AddCall("GetItem", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, uniqueCall: false, Waiting: false);
 
 				Debug.Log("Get starting troops");
 
@@ -518,7 +518,7 @@ public partial class PlayerInfos : MonoBehaviour {
 					sendValues.Strings.Add(readed);
 				}
 
-				PlayfabManager.Instance.AddCall("UpdateUserData", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, andClear: false, andCache: false);
+				PlayfabManager.Instance.AddCall("UpdateUserData", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, uniqueCall: false, Waiting: false);
 			}
 		}
 	}
@@ -599,7 +599,7 @@ public partial class PlayerInfos : MonoBehaviour {
 			sendValues.Strings.Add("CratesEarned");
 			MyStats.CratesUnlocked++;
 			sendValues.Integers.Add(MyStats.CratesUnlocked);
-			PlayfabManager.Instance.AddCall("UpdatePlayerStatistics", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, andClear: false, andCache: true);
+			PlayfabManager.Instance.AddCall("UpdatePlayerStatistics", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, uniqueCall: false, Waiting: true);
 		}
 	}
 
@@ -612,7 +612,7 @@ public partial class PlayerInfos : MonoBehaviour {
 	public void AddDailyCrate() {
 		SendTimeDailyChest = true;
 		MessageValues sendValues = new MessageValues();
-		PlayfabManager.Instance.AddCall("GetTime", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, andClear: true, andCache: true);
+		PlayfabManager.Instance.AddCall("GetTime", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, uniqueCall: true, Waiting: true);
 	}
 
 	public void AddItemCrate(string itemId) {
@@ -621,7 +621,7 @@ public partial class PlayerInfos : MonoBehaviour {
 		}
 		MessageValues sendValues = new MessageValues();
 		sendValues.Strings.Add(itemId);
-		PlayfabManager.Instance.AddCall("GetItem", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, andClear: false, andCache: true);
+		PlayfabManager.Instance.AddCall("GetItem", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, uniqueCall: false, Waiting: true);
 	}
 
 	public void LevelUpTroop(string TroopId) {
@@ -654,7 +654,7 @@ public partial class PlayerInfos : MonoBehaviour {
 							sendValues = new MessageValues();
 							sendValues.Strings.Add(NewInstanceID);
 							sendValues.Integers.Add(AmmountNeededFoLevelUp(levelAdjusted));
-							PlayfabManager.Instance.AddCall("ConsumeItem", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, andClear: false, andCache: true);
+							PlayfabManager.Instance.AddCall("ConsumeItem", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, uniqueCall: false, Waiting: true);
 							MyCards.AllCards[_index].Ammount -= AmmountNeededFoLevelUp(levelAdjusted);
 
 							string NextLevel = (MyCards.AllCards[_index].Level + 1).ToString();
@@ -664,7 +664,7 @@ public partial class PlayerInfos : MonoBehaviour {
 							sendValues.Strings.Add(NewInstanceID);
 							sendValues.Strings.Add("Level");
 							sendValues.Strings.Add(NextLevel);
-							PlayfabManager.Instance.AddCall("UpdateUserInventoryItem", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, andClear: false, andCache: true);
+							PlayfabManager.Instance.AddCall("UpdateUserInventoryItem", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, uniqueCall: false, Waiting: true);
 							MyCards.AllCards[_index].Level++;
 
 
@@ -788,10 +788,10 @@ public partial class PlayerInfos : MonoBehaviour {
 						sendValues.Strings.Add(AllCards.AllCards[i].itemId);
 					}
 					if(sendValues.Strings.Count > 0) {
-						PlayfabManager.Instance.AddCall("GetItem", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, andClear: false, andCache: false);
+						PlayfabManager.Instance.AddCall("GetItem", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, uniqueCall: false, Waiting: false);
 					}
 				}
-				PlayfabManager.Instance.AddCall("GetUserInventory", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendDataValues, andClear: true, andCache: false);
+				PlayfabManager.Instance.AddCall("GetUserInventory", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendDataValues, uniqueCall: true, Waiting: false);
 			}
 		}
 	}
@@ -813,7 +813,7 @@ public partial class PlayerInfos : MonoBehaviour {
 		MessageValues sendValues = new MessageValues();
 		sendValues.Strings.Add("Exps");
 		sendValues.Strings.Add(MyStats.Exps.ToString());
-		PlayfabManager.Instance.AddCall("UpdateUserData", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, andClear: false, andCache: false);
+		PlayfabManager.Instance.AddCall("UpdateUserData", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, uniqueCall: false, Waiting: false);
 	}
 
 	public void AddGems(int GemsToAdd) {
@@ -823,7 +823,7 @@ public partial class PlayerInfos : MonoBehaviour {
 		MessageValues sendValues = new MessageValues();
 		sendValues.Strings.Add("EG");
 		sendValues.Integers.Add(GemsToAdd);
-		PlayfabManager.Instance.AddCall("AddUserVirtualCurrency", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, andClear: false, andCache: false);
+		PlayfabManager.Instance.AddCall("AddUserVirtualCurrency", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, uniqueCall: false, Waiting: false);
 	}
 
 	public void RemoveGems(int GemsToRemove) {
@@ -833,7 +833,7 @@ public partial class PlayerInfos : MonoBehaviour {
 		MessageValues sendValues = new MessageValues();
 		sendValues.Strings.Add("EG");
 		sendValues.Integers.Add(GemsToRemove);
-		PlayfabManager.Instance.AddCall("SubtractUserVirtualCurrency", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, andClear: false, andCache: false);
+		PlayfabManager.Instance.AddCall("SubtractUserVirtualCurrency", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, uniqueCall: false, Waiting: false);
 	}
 
 	public void AddCoins(int CoinsToAdd) {
@@ -843,7 +843,7 @@ public partial class PlayerInfos : MonoBehaviour {
 		MessageValues sendValues = new MessageValues();
 		sendValues.Strings.Add("EC");
 		sendValues.Integers.Add(CoinsToAdd);
-		PlayfabManager.Instance.AddCall("AddUserVirtualCurrency", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, andClear: false, andCache: false);
+		PlayfabManager.Instance.AddCall("AddUserVirtualCurrency", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, uniqueCall: false, Waiting: false);
 	}
 
 	public void RemoveCoins(int CoinsToRemove) {
@@ -853,6 +853,6 @@ public partial class PlayerInfos : MonoBehaviour {
 		MessageValues sendValues = new MessageValues();
 		sendValues.Strings.Add("EC");
 		sendValues.Integers.Add(CoinsToRemove);
-		PlayfabManager.Instance.AddCall("SubtractUserVirtualCurrency", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, andClear: false, andCache: false);
+		PlayfabManager.Instance.AddCall("SubtractUserVirtualCurrency", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, uniqueCall: false, Waiting: false);
 	}
 }

@@ -586,11 +586,11 @@ public class PlayfabCalls : MonoBehaviour
                 MainCallManager.Instance.CallTheMethod(sendCall);
                 //Setting up callvalues
                 MessageValues sendValues = new MessageValues();
-                // The order of the strings sent here is e-mail, password, e-mail. The Last* fields
+                // The order of the strings sent here is e-mail, password, username. The Last* fields
                 // keep the values to save once the call succeeds.
                 sendValues.Strings.Add(values.values.Strings[0]);
                 sendValues.Strings.Add(values.values.Strings[1]);
-                sendValues.Strings.Add(values.values.Strings[0]);
+                sendValues.Strings.Add(values.values.Strings[2]);
                 PlayfabManager.Instance.AddCall("AddUsernamePassword", My_General.PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, false);
                 LastSendEmail = values.values.Strings[0];
                 LastSendPassword = values.values.Strings[1];

@@ -43,7 +43,7 @@ public class TutorialManager : MonoBehaviour
         if (values.ID == "CallUpdateDisplayName")
         {
             //트리거된 콜에 스트링 값이 있을시 해당 스트링에 기반한 콜 값을 보내어 콜한다
-            CallUpdateDisplayName(RetListsValues(values.values.Strings));
+            CallUpdateDisplayName(RetListsValues(values.values.Strings, 0));
         }
     }
 

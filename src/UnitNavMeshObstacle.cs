@@ -27,13 +27,13 @@ public class UnitNavMeshObstacle : MonoBehaviour
     }
 
     /// <summary>
-    /// Large units store the priority plus 50 for later restores. The agent receives newPriority
+    /// Heavy units store the priority plus 50 for later restores. The agent receives newPriority
     /// itself.
     /// </summary>
     public void SetBattlePriorityInt(int newPriority)
     {
         priority = newPriority;
-        priority += gameObject.GetComponent<EpicSim3.Battle.Unit>().Data.Size.Equals(EpicSim3.Battle.UnitData.UnitSize.Large)?50:0;
+        priority += gameObject.GetComponent<EpicSim3.Battle.Unit>().Data.Size.Equals(EpicSim3.Battle.UnitData.Sizes.Heavy)?50:0;
         agent.avoidancePriority = newPriority;
     }
 

@@ -52,7 +52,7 @@ namespace My_Playfab
         {
             // Only Playfab calls may skip the queue; any other type with Waiting false is queued
             // as usual.
-            if (!Waiting && CallType == PlayfabEnums.PlayfabCallTypes.FromPlayFab)
+            if (!Waiting && CallType == PlayfabEnums.PlayfabCallTypes.PlayfabCalls)
             {
                 StartCoroutine(AddCallRoutine(CallName, CallType, CallValues));
             } //Если не нужно ждать окончания вызова и это вызов Playfab, то ждем вход в PlayFab и запускаем вызов
@@ -60,7 +60,7 @@ namespace My_Playfab
             {
                 // Scene and loading steps are always deduplicated so only the newest request of
                 // that name stays. Playfab calls are deduplicated only when marked unique.
-                if (uniqueCall || CallType != PlayfabEnums.PlayfabCallTypes.FromPlayFab)
+                if (uniqueCall || CallType != PlayfabEnums.PlayfabCallTypes.PlayfabCalls)
                 {
                     // The four lists are parallel and must be removed from at the same index
                     // together, or names, types and values shift out of step.
@@ -126,7 +126,7 @@ namespace My_Playfab
                 yield return new WaitUntil(() => CallsType.Count > 0);
                 if (CallsType.Count > 0)
                 {
-                    if (CallsType[0] == PlayfabEnums.PlayfabCallTypes.FromPlayFab)
+                    if (CallsType[0] == PlayfabEnums.PlayfabCallTypes.PlayfabCalls)
                     {
                         WaitingForCall = true;
                         // The head entry is not removed here, so whatever clears WaitingForCall

@@ -4,7 +4,7 @@ using UnityEngine;
 namespace EpicSim3.Battle
 {
     /// <summary>
-    /// Payload posted with TakeDamage; also the base type for heal data.
+    /// Payload posted with UnitAbilityAttack; also the base type for heal data.
     /// </summary>
     public class AbilityAttackData
     {

@@ -59,7 +59,7 @@ namespace EpicSim3.Battle
                 if (unit != Caster && Caster.IsFriendWith(unit) && !_canTargetAllies)
                     continue;
 
-                this.Post(Events.TakeDamage, new AbilityAttackData {Attacker = Caster, Defender = unit, Damage = _damage});
+                this.Post(Events.UnitAbilityAttack, new AbilityAttackData {Attacker = Caster, Defender = unit, Damage = _damage});
             }
 
             return true;

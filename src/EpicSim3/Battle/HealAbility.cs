@@ -98,7 +98,7 @@ namespace EpicSim3.Battle
             
             Vector3 posToLook = Caster.Target != null ? Caster.Target.transform.position : Caster.TargetPosition;
             Caster.transform.LookAt(posToLook);
-            this.Post(Events.Heal, new HealCastData {Defender = target, Attacker = Caster, Damage = _amount, Overheal = false});
+            this.Post(Events.UnitHeal, new HealCastData {Defender = target, Attacker = Caster, Damage = _amount, Overheal = false});
 
             return true;
         }

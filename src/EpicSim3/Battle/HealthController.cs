@@ -1,5 +1,4 @@
 using Prime31.MessageKitLite;
-using EpicSim3.Auth;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 using My_Network;

@@ -153,7 +153,7 @@ namespace EpicSim3.Battle
             if (target.IsFriendWith(caster))
                 return;
 
-            this.Post(Events.TakeDamage, new AbilityAttackData {Attacker = caster, Defender = target, Damage = damage});
+            this.Post(Events.UnitAbilityAttack, new AbilityAttackData {Attacker = caster, Defender = target, Damage = damage});
         }
     }
 }

@@ -38,10 +38,10 @@ namespace EpicSim3.Battle
 
         public bool Cast(Unit target)
         {
-            // One SpawnMinion message per minion.
+            // One SpawnMinionOnDeath message per minion.
             for (int i = 0; i < _minionCount; i++)
             {
-                this.Post(Events.SpawnMinion, new MinionData {Owner = Caster, PrefabId = _prefabId});
+                this.Post(Events.SpawnMinionOnDeath, new MinionData {Owner = Caster, PrefabId = _prefabId});
             }
 
             return true;

@@ -37,7 +37,7 @@ namespace EpicSim3.Battle
         public bool Cast(Unit target)
         {
             // Posts a single summon request at the caster's position, aimed at the given target.
-            this.Post(Events.SummonMinion, new MinionData
+            this.Post(Events.SpawnMinion, new MinionData
             {
                 PrefabId = _prefabId,
                 LinkToOwner = false,

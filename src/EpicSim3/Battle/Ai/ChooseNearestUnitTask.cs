@@ -26,7 +26,7 @@ namespace EpicSim3.Battle.Ai
         {
             get
             {
-                return $"Choose Nearest {(ShouldChooseAlly ? "Ally" : "Enemy")} {(EnemyType != UnitData.UnitTypes.Basic ? EnemyType.ToString() : string.Empty)}";
+                return $"Choose Nearest {(ShouldChooseAlly ? "Ally" : "Enemy")} {(EnemyType != UnitData.UnitTypes.None ? EnemyType.ToString() : string.Empty)}";
             }
         }
 
@@ -67,9 +67,9 @@ namespace EpicSim3.Battle.Ai
         private bool checkType(UnitData.UnitTypes selfType, UnitData.UnitTypes unitType)
         {
             if (ShouldExcludeSameType && unitType == selfType) return false;
-            // Basic means any type. EnemyType Basic accepts every type, and any other value
+            // None means any type. EnemyType None accepts every type, and any other value
             // accepts only that type.
-            return EnemyType == UnitData.UnitTypes.Basic || unitType == EnemyType;
+            return EnemyType == UnitData.UnitTypes.None || unitType == EnemyType;
         }
     }
 }

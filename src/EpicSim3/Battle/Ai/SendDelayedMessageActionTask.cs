@@ -9,7 +9,7 @@ namespace EpicSim3.Battle.Ai
         public float delay;
 
         /// <summary>
-        /// The task ends immediately. FireProjectile follows after delay seconds, on a coroutine
+        /// The task ends immediately. SendRangedAttack follows after delay seconds, on a coroutine
         /// that halts if the unit's object is deactivated.
         /// </summary>
         protected override void OnExecute()
@@ -21,7 +21,7 @@ namespace EpicSim3.Battle.Ai
         IEnumerator sendMessage()
         {
             yield return new WaitForSeconds(delay);
-            agent.SendMessage("FireProjectile");
+            agent.SendMessage("SendRangedAttack");
         }
     }
 }

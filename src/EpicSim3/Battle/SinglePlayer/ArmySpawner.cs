@@ -235,7 +235,7 @@ namespace EpicSim3.Battle.SinglePlayer
             if ( Application.isEditor )
                 Debug.LogWarning("StartCountdown");
             // Does nothing unless the timer is still in its start state.
-            if (Timer.Instance.ThisGameState != Timer.GameState.start)
+            if (Timer.Instance.ThisGameState != PublicEnums.GameState.Waiting)
                 return;
             Loaded = false;
             CountdownTime = countdownTime;
