@@ -25,7 +25,7 @@ public class Shell
     static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
     public Shell(TextWriter output) { o = output; }
 
-    public static void Boot()
+    public static void Boot(Action beforeLoad = null)
     {
         Engine.Reset();
         foreach (var t in typeof(Engine).Assembly.GetTypes().Where(t => t.Name == "StandIn"))
@@ -33,6 +33,7 @@ public class Shell
         Resources.AddFolder(System.IO.Path.Combine(AppContext.BaseDirectory, "Resources"));
         Scenes.Register();
         Prefabs.Register();
+        beforeLoad?.Invoke();
         UnityEngine.SceneManagement.SceneManager.LoadScene(0);
         Engine.Frame();
     }

@@ -30,6 +30,8 @@ public static class Wire
     {
         var c = g.GetComponent(t) ?? g.AddComponent(t);
         if (c.GetType().Assembly == Game && !Known.Contains(c)) Known.Add(c);
+        foreach (var f in Fields(c.GetType()))
+            if (Plain(f.FieldType) && f.GetValue(c) == null) f.SetValue(c, Activator.CreateInstance(f.FieldType, true));
         return c;
     }
 

@@ -124,13 +124,16 @@ namespace UnityEngine
             World.RefreshTree(this);
         }
 
+        readonly List<Type> adding = new List<Type>();
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
         {
             if (typeof(Transform).IsAssignableFrom(type)) return type.IsInstanceOfType(tr) ? tr : SwapTransform(type);
+            adding.Add(type);
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var r in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (r != null && !r.IsAbstract && GetComponent(r) == null) AddComponent(r);
+                    if (r != null && !r.IsAbstract && GetComponent(r) == null && !adding.Any(r.IsAssignableFrom)) AddComponent(r);
+            adding.Remove(type);
             var c = World.Create(type, this);
             comps.Add(c);
             World.Register(c);
