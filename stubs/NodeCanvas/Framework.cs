@@ -65,7 +65,7 @@ namespace NodeCanvas.Framework
 
         public Variable AddVariable(string varName, Func<object> getter, Action<object> setter = null)
         {
-            var v = AddVariable(varName, null);
+            var v = AddVariable(varName, (object)null);
             v.getter = getter; v.setter = setter;
             return v;
         }
