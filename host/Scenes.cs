@@ -77,6 +77,7 @@ public static partial class Scenes
     {
         Clear();
         Root("MainCallManager", typeof(MainCallManager));
+        var infos = Root("PlayerInfos", typeof(PlayerInfos), typeof(InventoryManager), typeof(CardsManager), typeof(CratesManager), typeof(CratesManagersV2), typeof(CrownChest));
         var deck = Root("Deck_Manager", typeof(Deck_Manager)); deck.tag = "Deck_Manager";
         var pk = Root("PackagesManager", typeof(PackagesManager)); pk.tag = "PackagesManager";
         var canvas = Root("MainCanvas", typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycaster), typeof(CanvasScaler));
@@ -86,7 +87,6 @@ public static partial class Scenes
         var sfx = Root("SoundEffectsManager", typeof(SoundEffectsManager)).GetComponent<SoundEffectsManager>();
         Root("InAppManager", typeof(InAppManager));
         var pf = Root("PlayfabManager", typeof(My_Playfab.PlayfabManager), typeof(My_Playfab.PlayfabLeaderboardsCalls), typeof(PlayfabCalls), typeof(PlayerInfosCalls));
-        var infos = Root("PlayerInfos", typeof(PlayerInfos), typeof(InventoryManager), typeof(CardsManager), typeof(CratesManager), typeof(CratesManagersV2), typeof(CrownChest));
         Root("ConnectionManager", typeof(ConnectionManager), typeof(ReplayManager));
         var net = Root("NetworkManager", typeof(My_Network.NetworkManager), typeof(NetworkCalls));
         var tut = Root("TutorialManager", typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycaster), typeof(TutorialManager)).GetComponent<TutorialManager>();
