@@ -64,6 +64,7 @@ public static partial class Scenes
         var am = Root("ArenaManager", typeof(ArenaManager), typeof(ArmySpawner)).GetComponent<ArenaManager>();
         am.SingleArmy = am.GetComponent<ArmySpawner>();
         for (int i = 0; i < Arenas; i++) am.AllArenas.Add(BuildArena(i));
+        Parts.ArenaDecor(am);
         am.AllArenas.ForEach(a => a.gameObject.SetActive(false));
         am.AllArenas[0].gameObject.SetActive(true);
 
@@ -87,6 +88,7 @@ public static partial class Scenes
         Set(spawner, "TutorialXml", Resources.Load<TextAsset>("Armies/Tutorial"));
         Set(spawner, "armyXmls", Resources.LoadAll<TextAsset>("Armies").Where(t => t.name != "Tutorial").ToArray());
         if (PlayerInfos.Instance) Set(spawner, "cardsList", PlayerInfos.Instance.AllCards);
+        Tutorial();
         foreach (var c in Known.ToList()) { ShareGuis(c); Fill(c); }
         Trees.Bind(Known_<AiManager>().GetComponent<NodeCanvas.Framework.GlobalBlackboard>());
         Activate();

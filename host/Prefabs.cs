@@ -51,7 +51,7 @@ public static class Prefabs
         foreach (var t in cards.Concat(summons).Select(c => S(c, "Projectile_Type")).Where(s => s != "").Distinct())
             projectiles.Add(Asset("Final Prefabs/Projectile" + t, Projectile(t)));
         foreach (var d in cards.Concat(summons).Select(c => S(c, "DeathParticle")).Where(s => s != "").Distinct())
-            Asset("DeathEffects/" + d, New(d, typeof(PhotonView)));
+            Asset("DeathEffects/" + d, Parts.DeathEffect(New(d, typeof(PhotonView))));
         var area = New("AreaSet", typeof(MeshRenderer), typeof(Spine.Unity.SkeletonAnimation), typeof(AreaSet), typeof(BaseOfSoldier), typeof(PhotonView));
         area.GetComponent<AreaSet>().skeletonAnimation = area.GetComponent<Spine.Unity.SkeletonAnimation>();
         Asset("AreaSet", area);
@@ -89,20 +89,21 @@ public static class Prefabs
         g.AddComponent<AiSpawnController>();
         g.AddComponent<AudioEffectsController>();
         var unit = g.GetComponent<Unit>();
-        var ranged = F(c, "Range", 1) > 3;
+        var ranged = S(c, "Projectile_Type", "0") != "0";
         var data = new UnitData
         {
             Id = int.TryParse(c.Id, out var id) ? id : 0,
-            Type = ranged ? UnitData.UnitTypes.Ranged : UnitData.UnitTypes.Melee,
+            Type = S(c, "AbilityId") == "A_Heal" ? UnitData.UnitTypes.Healer : ranged ? UnitData.UnitTypes.Ranged : UnitData.UnitTypes.Melee,
             Health = F(c, "Health", 100), MovementSpeed = F(c, "Speed", 2), Defense = F(c, "Defence", 0),
-            Attack = new AttackData { Range = F(c, "Range", 1), Damage = F(c, "Damage", 10), Delay = F(c, "Delay", 1), IsAoe = S(c, "isAoe") == "true", AoeRange = F(c, "AoeRange", 0), Projectile = new ProjectileData() },
-            Feats = new List<FeatData>(),
+            Attack = new AttackData { Range = F(c, "Range", 1), Damage = F(c, "Damage", 10), Delay = F(c, "Delay", 1), IsAoe = S(c, "isAoe") == "true", AoeRange = F(c, "AoeRange", 0), Projectile = new ProjectileData { Type = (ProjectileTypes)(int)F(c, "Projectile_Type", 0), Details = (ProjectileDetails)(int)F(c, "Projectile_Details", 0), TravelSpeed = F(c, "Projectile_TravelTime", 0) } },
+            Ability = new AbilityData(), Feats = new List<FeatData>(),
         };
         Scenes_Set(unit, "_data", data);
         unit.Data = data;
         var agent = g.GetComponent<NavMeshAgent>(); agent.speed = data.MovementSpeed; agent.stoppingDistance = data.Attack.Range;
         var s = F(c, "Scale", 1); g.transform.localScale = new Vector3(s, s, s);
-        Fill(g.GetComponent<AttackController>()); Fill(g.GetComponent<AiSpawnController>()); Fill(g.GetComponent<HealthController>());
+        foreach (var m in g.GetComponents<MonoBehaviour>()) Fill(m);
+        Parts.UnitParts(g, minion);
         Trees.Build(g);
         return g;
     }

@@ -89,7 +89,6 @@ public static partial class Scenes
         var pf = Root("PlayfabManager", typeof(My_Playfab.PlayfabManager), typeof(My_Playfab.PlayfabLeaderboardsCalls), typeof(PlayfabCalls), typeof(PlayerInfosCalls));
         Root("ConnectionManager", typeof(ConnectionManager), typeof(ReplayManager));
         var net = Root("NetworkManager", typeof(My_Network.NetworkManager), typeof(NetworkCalls));
-        var tut = Root("TutorialManager", typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycaster), typeof(TutorialManager)).GetComponent<TutorialManager>();
         var load = Root("LoadingController", typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycaster), typeof(LoadingController)).GetComponent<LoadingController>();
 
         var calls = pf.GetComponent<PlayfabCalls>();
@@ -106,9 +105,9 @@ public static partial class Scenes
         ui.inGameCanvas = inGame.GetComponent<Canvas>(); ui.inGameGR = inGame.GetComponent<GraphicRaycaster>();
         BuildInGame(ui, inGame.transform);
         BuildMenu(ui, canvas.transform);
+        Parts.Menu(ui, load);
         ui.loading_Gui.Loading_Delay = 0.5f;
         var dm = deck.GetComponent<Deck_Manager>(); dm.ui_Manager = ui; BuildDeckManager(dm);
-        BuildTutorial(tut);
         audio.backgroundMusicVolume = 0.5f;
         sfx.CreateNewEffects = true;
         foreach (var n in new[] { "Game_Over_Victory", "Game_Over_Lost", "Game_Over_Draw" }.Concat(Prefabs.AudioNames()).Distinct())
@@ -141,7 +140,7 @@ public static partial class Scenes
         var msm = ms.GetComponent<MainScroll_Manager>();
         msm.UIRects = new[] { deckPage, battlePage, shopPage }.Select((g, i) => { var r = g.GetComponent<RectTransform>(); r.localPosition = new Vector3(i * 1080, 0, 0); Size(r, 1080, 1920); return r; }).ToArray();
         msm.pivotToSnap = Ui("PivotToSnap", ms.transform).GetComponent<RectTransform>();
-        Size(msr.content, 3 * 1080, 1920);
+        Size(msr.content, 3 * 1080, 1920); msr.content.localPosition = new Vector3(-1080, 0, 0); // opens on the battle page
 
         BuildDeckGui(ui, deckPage);
         BuildBattleGui(ui, battlePage.transform);
@@ -189,6 +188,9 @@ public static partial class Scenes
         var c = Ui("CardTemplate", parent, typeof(CanvasGroup), typeof(Image), typeof(Button), typeof(DragCard), typeof(DG.Tweening.DOTweenAnimation));
         var r = c.GetComponent<RectTransform>(); Size(r, 200, 280);
         c.GetComponent<Button>().targetGraphic = c.GetComponent<Image>();
+        var wobble = c.GetComponent<DG.Tweening.DOTweenAnimation>(); // the "use state" wobble, played while a card is being placed
+        wobble.animationType = DG.Tweening.DOTweenAnimationType.LocalRotate; wobble.endValueV3 = new Vector3(0, 0, 3); wobble.duration = 0.15f;
+        wobble.loops = -1; wobble.loopType = DG.Tweening.LoopType.Yoyo; wobble.autoPlay = false; wobble.autoKill = false;
         var amount = Ui("Amount", r); Img("AmountFill", amount.transform); Txt("Amount_Txt", amount.transform);
         Img("Artwork", r); Txt("Name_Txt", r);
         var lvl = Img("LevelBackground", r); Txt("Level_Txt", lvl.transform);
@@ -207,14 +209,20 @@ public static partial class Scenes
         Sender(Btn("Cancel_Btn", b.searchingUI_Tr, "Cancel"), "CancelRoom");
         b.arenas_Btn = Btn("arenas_Btn", b.battleUI_Tr);
         var chests = Ui("ChestSlots", page).transform;
-        Sized(b.ChestSlots, Chests, "ChestSlot", chests);
-        for (int i = 0; i < b.ChestSlots.Count; i++)
+        // a slot: the top banner holds clock and countdown, "open now" holds the gem price (shown and hidden with them)
+        for (int i = 0; i < Chests; i++)
         {
-            var s = b.ChestSlots[i];
-            var bt = s.slot_Img.gameObject.AddComponent<Button>(); bt.targetGraphic = s.slot_Img;
-            var cs = Add<CrateScript>(s.slot_Img.gameObject);
-            bt.onClick.AddListener(cs.Clicked);
+            var s = new ChestSlot_Gui(); b.ChestSlots.Add(s);
+            var bt = Btn("slot_Img", Ui("ChestSlot" + i, chests).transform); var st = bt.transform; s.slot_Img = (Image)bt.targetGraphic;
+            s.top_Img = Img("top_Img", st); s.clock_Img = Ui("clock_Img", s.top_Img.transform, typeof(Image)); s.timeCountDown_Txt = Txt("timeCountDown_Txt", s.top_Img.transform);
+            s.pack_Img = Img("pack_Img", st); s.openNow_Txt = Txt("openNow_Txt", st, "Open now"); s.priceOpenNow_Txt = Txt("priceOpenNow_Txt", s.openNow_Txt.transform);
+            s.timeToOpen_Txt = Txt("timeToOpen_Txt", st); s.info_Txt = Txt("info_Txt", st);
+            bt.onClick.AddPersistentListener(Add<CrateScript>(bt.gameObject), "Clicked");
         }
+        var cm = Known_<CratesManager>(); var crown = Btn("CrownChest_Btn", chests);
+        cm.crownBar_Img = Img("crownBar_Img", crown.transform); cm.crown_Txt = Txt("crown_Txt", crown.transform);
+        crown.onClick.AddPersistentListener(Known_<CrownChest>(), "AddCrownChest");
+        Sender(Btn("GiveRandomCrate_Btn", chests, "Give crate"), "GiveRandomCrate");
         var isl = Ui("Islands", page).transform;
         Sized(b.Islands, Arenas, "Island", isl);
         Fill(b, page);
@@ -284,6 +292,8 @@ public static partial class Scenes
         rp.SetActive(false);
         r.RewardPrefab = rp.transform;
         Fill(r, g);
+        var close = Btn("closeReward_Btn", g, "Collect");
+        close.onClick.AddPersistentListener(ui, "ResetRewards"); close.onClick.AddPersistentListener(r.thisPanel, "SetActive", false);
     }
 
     static void BuildAccount(Transform canvas)
@@ -302,12 +312,14 @@ public static partial class Scenes
         Fill(dm);
     }
 
-    static void BuildTutorial(TutorialManager tm)
+    // In the arena scene beside the Timer its Update reads (loaded additively at start).
+    static void Tutorial()
     {
+        var tm = Root("TutorialManager", typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycaster), typeof(TutorialManager)).GetComponent<TutorialManager>();
         var t = tm.transform;
         for (int i = 0; i < 9; i++) { var s = Ui("TutorialStep" + i, t); Txt("Text", s.transform, "Tutorial step " + i); s.SetActive(false); tm.TutorialUISObjects.Add(s); }
         var nick = Ui("NicknameWindow", t);
-        var f = Field("Nickname_Input", nick.transform);
+        var f = Field("Nickname_Input", nick.transform); tm.ErrorNicknameText = Txt("ErrorNicknameText", nick.transform);
         Sender(Btn("Nickname_Btn", nick.transform, "OK"), "CallUpdateDisplayName", f);
         nick.SetActive(false); tm.TutorialUISObjects.Add(nick);
         tm.EndTutorialWindow = Ui("EndTutorialWindow", t); tm.EndTutorialWindow.SetActive(false);

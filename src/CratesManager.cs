@@ -41,6 +41,7 @@ public class CratesManager:MonoBehaviour {
 	{
 		if (AskToStartUnlock)
 		{
+			AskToStartUnlock = false;
 			int CratePlace = PlayerInfos.Instance.MyStats.MyCrates.FindIndex (delegate(MyLootCrate crate) {
 				return crate.CratesInstanceId == ChestInstanceId;
 			});

@@ -138,7 +138,7 @@ public class CrownChest:MonoBehaviour {
 		CurAllCards = new List<CardInfo> ();
 		for (int i = 0; i < PlayerInfos.Instance.MyCards.AllCards.Count; i++)
 		{
-			CurAllCards.Add (PlayerInfos.Instance.MyCards.AllCards [i]);
+			CurAllCards.Add (new CardInfo { ItemId = PlayerInfos.Instance.MyCards.AllCards [i].ItemId, Ammount = PlayerInfos.Instance.MyCards.AllCards [i].Ammount });
 		}
 	}
 	public void AddCrownChest()

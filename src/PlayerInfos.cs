@@ -483,7 +483,7 @@ public partial class PlayerInfos : MonoBehaviour {
 				Card _card = AllCards.RetCard(table.Value.Nodes[i].ResultItem);
 				CardInfo TempCard = new CardInfo {
 					ItemId = _card.itemId,
-					Ammount = 1,
+					Ammount = 0,
 					Level = 1,
 					Card = _card
 				};
@@ -519,6 +519,7 @@ public partial class PlayerInfos : MonoBehaviour {
 				}
 
 				PlayfabManager.Instance.AddCall("UpdateUserData", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, uniqueCall: false, Waiting: false);
+				Ui_Manager.Instance.Reload();
 			}
 		}
 	}

@@ -37,6 +37,10 @@ public class TutorialManager : MonoBehaviour
         Instance = this;
         MainCallManager.OnCallMethod += Call;
     }
+    private void OnDestroy()
+    {
+        MainCallManager.OnCallMethod -= Call;
+    }
 
     void Call(CallValues values)
     {

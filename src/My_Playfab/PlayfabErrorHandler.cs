@@ -61,7 +61,7 @@ namespace My_Playfab
         }
         public void StopWaiting(string CallName)
         {
-            if (PlayfabManager.Instance.CallsName.Contains(CallName))
+            if (PlayfabManager.Instance.WaitingForCall && PlayfabManager.Instance.CallsName.IndexOf(CallName) == 0)
             {
                 if (CallName == "GetItem")
                 {

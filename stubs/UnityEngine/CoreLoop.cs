@@ -331,7 +331,8 @@ namespace UnityEngine
             {
                 var tree = Subtree(g).ToList();
                 foreach (var x in tree) foreach (var c in x.comps.ToArray()) if (!c.dead && c.enabledCalled) { c.enabledCalled = false; Call(c, Msgs(c.GetType()).OnDisable); }
-                foreach (var x in tree) foreach (var c in x.comps.ToArray()) Kill(c);
+                foreach (var x in tree) foreach (var c in x.comps.ToArray()) Kill(c, false);
+                foreach (var x in tree) foreach (var c in x.comps) c.dead = true;
                 g.tr.m_parent?.children.Remove(g.tr);
                 foreach (var x in tree) x.dead = true;
             }
@@ -344,12 +345,14 @@ namespace UnityEngine
             }
             else { o.dead = true; Call(o, Msgs(o.GetType()).OnDisable); Call(o, Msgs(o.GetType()).OnDestroy); }
         }
-        static void Kill(Component c)
+        // Siblings stay reachable (GetComponent) in every OnDestroy of a destroyed GameObject, as in Unity.
+        static void Kill(Component c, bool mark = true)
         {
-            if (c.dead) return;
+            if (c.dead || c.destroying) return;
+            c.destroying = true;
             if (c is MonoBehaviour mb) { mb.StopAllCoroutines(); mb.CancelInvoke(); }
             if (c.awoken) Call(c, Msgs(c.GetType()).OnDestroy);
-            c.dead = true;
+            if (mark) c.dead = true;
         }
         static IEnumerable<GameObject> Subtree(GameObject g) { yield return g; foreach (var ch in g.tr.children.ToArray()) foreach (var x in Subtree(ch.go)) yield return x; }
         internal static void Compact() { gos.RemoveAll(g => g.dead); ticking.RemoveAll(c => c.dead); }

@@ -24,7 +24,7 @@ namespace UnityEngine
         static int nextId;
         internal readonly int id = ++nextId;
         internal string m_name = "";
-        internal bool dead;
+        internal bool dead, destroying;
         public virtual string name { get => m_name; set => m_name = value; }
         public int GetInstanceID() => id;
         public override int GetHashCode() => id;

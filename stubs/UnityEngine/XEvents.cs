@@ -17,10 +17,11 @@ namespace UnityEngine.Events
         public string methodName;
         public Object objectArgument;
         public string stringArgument;
+        public bool? boolArgument;
         internal void Run(object dynArg)
         {
             if (target == null || string.IsNullOrEmpty(methodName)) return;
-            object arg = (object)objectArgument ?? stringArgument ?? dynArg;
+            object arg = (object)objectArgument ?? stringArgument ?? (object)boolArgument ?? dynArg;
             MethodInfo m = null;
             for (var t = target.GetType(); t != null && m == null; t = t.BaseType)
                 foreach (var x in t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -47,6 +48,7 @@ namespace UnityEngine.Events
         public void AddPersistentListener(Object target, string methodName) => m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
         public void AddPersistentListener(Object target, string methodName, string argument) => m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, stringArgument = argument });
         public void AddPersistentListener(Object target, string methodName, Object argument) => m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, objectArgument = argument });
+        public void AddPersistentListener(Object target, string methodName, bool argument) => m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, boolArgument = argument });
         public void RemoveAllListeners() => calls.Clear();
         internal void Add(Delegate d) { if (d != null) calls.Add(d); }
         internal void Remove(Delegate d) { int i = calls.LastIndexOf(d); if (i >= 0) calls.RemoveAt(i); }
