@@ -52,7 +52,8 @@ public static class Prefabs
             projectiles.Add(Asset("Final Prefabs/Projectile" + t, Projectile(t)));
         foreach (var d in cards.Concat(summons).Select(c => S(c, "DeathParticle")).Where(s => s != "").Distinct())
             Asset("DeathEffects/" + d, Parts.DeathEffect(New(d, typeof(PhotonView))));
-        var area = New("AreaSet", typeof(MeshRenderer), typeof(Spine.Unity.SkeletonAnimation), typeof(AreaSet), typeof(BaseOfSoldier), typeof(PhotonView));
+        var area = New("AreaSet", typeof(SphereCollider), typeof(MeshRenderer), typeof(Spine.Unity.SkeletonAnimation), typeof(AreaSet), typeof(BaseOfSoldier), typeof(PhotonView));
+        area.GetComponent<SphereCollider>().radius = 0.5f;
         area.GetComponent<AreaSet>().skeletonAnimation = area.GetComponent<Spine.Unity.SkeletonAnimation>();
         Asset("AreaSet", area);
     }

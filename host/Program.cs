@@ -16,6 +16,7 @@ public static class Program
         Shell.Boot();
         string line;
         while ((line = Console.ReadLine()) != null && line.Trim() != "quit") shell.Run(line);
+        shell.Run("quit");
     }
 }
 
@@ -74,7 +75,7 @@ public class Shell
             case "resume": Pause(false); break;
             case "wait": Engine.Run(F(a[1])); break;
             case "show": Show(); break;
-            case "quit": break;
+            case "quit": Application.Quit(); break;
             default: o.WriteLine("unknown command: " + a[0]); break;
         }
     }

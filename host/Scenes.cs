@@ -87,7 +87,7 @@ public static partial class Scenes
         var sfx = Root("SoundEffectsManager", typeof(SoundEffectsManager)).GetComponent<SoundEffectsManager>();
         Root("InAppManager", typeof(InAppManager));
         var pf = Root("PlayfabManager", typeof(My_Playfab.PlayfabManager), typeof(My_Playfab.PlayfabLeaderboardsCalls), typeof(PlayfabCalls), typeof(PlayerInfosCalls));
-        Root("ConnectionManager", typeof(ConnectionManager), typeof(ReplayManager));
+        Root("ConnectionManager", typeof(ConnectionManager), typeof(ReplayManager)).GetComponent<ConnectionManager>().RejoinFuction = true;
         var net = Root("NetworkManager", typeof(My_Network.NetworkManager), typeof(NetworkCalls));
         var load = Root("LoadingController", typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycaster), typeof(LoadingController)).GetComponent<LoadingController>();
 
@@ -323,6 +323,7 @@ public static partial class Scenes
         Sender(Btn("Nickname_Btn", nick.transform, "OK"), "CallUpdateDisplayName", f);
         nick.SetActive(false); tm.TutorialUISObjects.Add(nick);
         tm.EndTutorialWindow = Ui("EndTutorialWindow", t); tm.EndTutorialWindow.SetActive(false);
+        Sender(Btn("EndTutorial_Btn", tm.EndTutorialWindow.transform, "Continue"), "LeaveTheRoom");
         Fill(tm);
     }
 
@@ -334,6 +335,7 @@ public static partial class Scenes
         BuildSlots(d, g);
         Fill(d, g);
         Group(canvas, ui.inGame_Gui, "inGame_Gui");
+        Btn("Restart_Btn", canvas, "Restart").onClick.AddPersistentListener(Root("DevCalls", typeof(DevCalls)).GetComponent<DevCalls>(), "RestartApplication");
         var go = Ui("gameOver_Gui", canvas).transform;
         ui.gameOver_Gui.continue_Btn = Btn("continue_Btn", go, "Continue");
         Sender(ui.gameOver_Gui.continue_Btn, "LeaveTheRoom");

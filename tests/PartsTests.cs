@@ -1,5 +1,4 @@
 using System.Linq;
-using EpicSim3;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;

@@ -1,0 +1,191 @@
+using System.Collections.Generic;
+using System.Linq;
+using EpicSim3.Battle;
+using NodeCanvas.BehaviourTrees;
+using Prime31.MessageKitLite;
+using UnityEngine;
+using Xunit;
+
+public class BattleTests
+{
+    internal static void KillAll(IEnumerable<GameObject> units)
+    {
+        foreach (var g in units.Where(g => g).Distinct().ToList())
+        {
+            var u = g.GetComponent<Unit>();
+            u.Post(Events.UnitAbilityAttack, new AbilityAttackData { Attacker = u, Defender = u, Damage = 1e6f });
+        }
+    }
+
+    // A booted game with units put on the field by hand (outside a room), fighting on their own once their trees start.
+    static Unit Put(string name, Alliances side, Vector3 at)
+    {
+        var g = Object.Instantiate(Resources.Load<GameObject>("Final Prefabs/" + name), at, Quaternion.identity);
+        var u = g.GetComponent<Unit>();
+        var cards = PlayerInfos.Instance.AllCards; var card = cards.RetCard(u.Data.Id.ToString());
+        if (card.DataValue("AbilityId", "") != "") u.Data.Ability = cards.RetAbility(card.DataValue("AbilityId", "")).Data;
+        u.Data.Feats = card.DataValue("FeatIds", "").Split(',').Where(cards.HasFeat).Select(f => cards.RetFeat(f).Data).ToList();
+        u.Init();
+        u.Data.Alliance = side;
+        return u;
+    }
+
+    static Play Booted() { var p = new Play(); p.Do("wait 8"); return p; }
+
+    static Play Placing()
+    {
+        var p = MatchTests.Search(new List<(string, float)>());
+        return p;
+    }
+
+    [Fact]
+    public void TheHandEnergyAndPlacingATroop()
+    {
+        var p = Placing();
+        p.Do("wait 2");
+        var slots = CardManager.Instance.Cards;
+        var deck = PlayerInfos.Instance.MyDeck.AllDecks[PlayerInfos.Instance.MyDeck.SelectedDeck];
+        Assert.Equal(deck.AllCards[1].ResourceObject, slots[1].SoldierObj);
+        Assert.Equal(deck.AllCards[1].DataValue("Cost", ""), slots[1].EnergyText.text);
+        var center = MatchTests.Tap(new Vector3(0, 0, -9));
+        p.Do(center);
+        Assert.Empty(SpawnManager.Instance.SoldiersSpawned);
+        p.Do("click CardSlot1");
+        Assert.Same(slots[1].SoldierObj, SpawnManager.Instance.SelectedSoldier);
+        var cost = slots[1].SoldierObj.GetComponent<AiSpawnController>().EnergyCost;
+        float before = EnergyManager.energyManager.CurValue;
+        Assert.True(before >= cost);
+        p.Do(MatchTests.Tap(new Vector3(0, 0, 9)), MatchTests.Tap(new Vector3(0, 0, -30)));
+        Assert.Empty(SpawnManager.Instance.SoldiersSpawned);
+        var o = p.Do(center);
+        Assert.True(SpawnManager.Instance.SoldiersSpawned.Count == 1, o + " e=" + EnergyManager.energyManager.CurValue + " " + center + " can=" + Timer.CanSpawn);
+        Assert.InRange(EnergyManager.energyManager.CurValue, before - cost - 0.01f, before - cost + 0.2f);
+        EnergyManager.energyManager.CurValue = 10;
+        p.Do(center);
+        Assert.Single(SpawnManager.Instance.SoldiersSpawned);
+        var mine = SpawnManager.Instance.SoldiersSpawned[0].GetComponent<Unit>();
+        Assert.Equal(Alliances.Player1, mine.Data.Alliance);
+        p.Do("wait 12");
+        Assert.InRange(mine.transform.position.z, -10f, -8f);
+        p.Do("wait 16");
+        Assert.Equal(0f, EnergyManager.energyManager.CurValue);
+        Assert.True(mine.GetComponent<BehaviourTreeOwner>().isRunning);
+        Assert.False(p.Failed, p.Log);
+    }
+
+    [Fact]
+    public void UnitsChooseApproachAndStrikeMeleeAndByProjectile()
+    {
+        var p = Placing();
+        p.Do("wait 2", "click CardSlot0", MatchTests.Tap(new Vector3(-3, 0, -9)), "wait 3", "click CardSlot1", MatchTests.Tap(new Vector3(3, 0, -9)), "wait 25");
+        var mine = SpawnManager.Instance.SoldiersSpawned.Select(g => g.GetComponent<Unit>()).ToList();
+        var foes = SpawnManager.Instance.SoldiersSpawnedEnemy.Where(g => g).Select(g => g.GetComponent<Unit>()).Distinct().ToList();
+        Assert.Equal(2, mine.Count);
+        bool shot = false;
+        for (int i = 0; i < 40 && !shot; i++) { p.Do("wait 0.25"); shot = Object.FindObjectsOfType<TravelingProjectile>().Length > 0; }
+        Assert.True(shot);
+        Assert.All(mine.Where(u => u), u => Assert.Contains(u.Target, foes));
+        p.Do("wait 8");
+        Assert.True(foes.Any(u => !u || u.Health < u.Data.Health) && mine.Any(u => !u || u.Health < u.Data.Health));
+        Assert.False(p.Failed, p.Log);
+    }
+
+    [Fact]
+    public void DamageGoesThroughDefenseAndHealIsCapped()
+    {
+        Booted();
+        var a = Put("Archer", Alliances.Player1, Vector3.zero);
+        var k = Put("Knight", Alliances.Player2, new Vector3(2, 0, 0));
+        a.Post(Events.UnitMeleeAttack, a, k);
+        Assert.Equal(400 - 30 * 0.96f, k.Health, 3);
+        k.Post(Events.UnitHeal, new HealCastData { Attacker = k, Defender = k, Damage = 500, Overheal = false });
+        Assert.Equal(400f, k.Health);
+        k.Post(Events.UnitHeal, new HealCastData { Attacker = k, Defender = k, Damage = 50, Overheal = true });
+        Assert.Equal(450f, k.Health);
+        a.Post(Events.UnitAbilityAttack, new AbilityAttackData { Attacker = a, Defender = a, Damage = 1e6f });
+        Assert.Equal(0f, a.Health);
+        Assert.False(a.GetComponent<BehaviourTreeOwner>().isRunning);
+    }
+
+    [Fact]
+    public void ABuffMultipliesUpToItsLimitAndTheRevertRestoresTheBase()
+    {
+        Booted();
+        var k = Put("Knight", Alliances.Player1, Vector3.zero);
+        var buff = new StatsBuffData { Attacker = k, Receiver = k, Limit = 1, ModifierMap = new Dictionary<Stats, float> { { Stats.Damage, 1.5f } } };
+        k.Post(Events.BuffStats, buff);
+        k.Post(Events.BuffStats, buff);
+        Assert.Equal(60f, k.Damage);
+        k.Post(Events.RevertStats, buff);
+        Assert.Equal(40f, k.Damage);
+    }
+
+    [Fact]
+    public void AbilitiesHealRageRallyAndBreatheFire()
+    {
+        var p = Booted();
+        var healer = Put("Healer", Alliances.Player1, Vector3.zero);
+        var hurt = Put("Knight", Alliances.Player1, new Vector3(1, 0, 0));
+        var rallied = Put("Archer", Alliances.Player1, new Vector3(-2, 0, 0));
+        var lord = Put("Warlord", Alliances.Player1, new Vector3(-2, 0, 1));
+        var rage = Put("Berserker", Alliances.Player1, new Vector3(6, 0, 10));
+        var dragon = Put("Dragon", Alliances.Player2, new Vector3(0, 0, 3));
+        dragon.transform.LookAt(hurt.transform);
+        healer.Target = hurt; dragon.Target = hurt; lord.Target = dragon;
+        hurt.Post(Events.UnitMeleeAttack, dragon, hurt);
+        rage.Post(Events.UnitAbilityAttack, new AbilityAttackData { Attacker = dragon, Defender = rage, Damage = 400 });
+        float afterHit = hurt.Health;
+        p.Do("wait 3");
+        Assert.Equal(1.2f * 30, rallied.Damage, 3);
+        Assert.Equal(1.5f * 55, rage.Damage, 3);
+        p.Do("wait 3");
+        Assert.True(hurt.Health > afterHit, "heal");
+        rage.Post(Events.UnitHeal, new HealCastData { Attacker = rage, Defender = rage, Damage = 1000, Overheal = false });
+        p.Do("wait 0.2");
+        Assert.Equal(55f, rage.Damage);
+        Object.Destroy(lord.gameObject);
+        lord.Post(Events.UnitDeath, lord);
+        p.Do("wait 0.2");
+        Assert.Equal(30f, rallied.Damage);
+        Assert.False(p.Failed, p.Log);
+    }
+
+    [Fact]
+    public void DamageOnDeathHitsFoesAround()
+    {
+        var p = Booted();
+        var bomber = Put("Bomber", Alliances.Player1, Vector3.zero);
+        var k = Put("Knight", Alliances.Player2, new Vector3(1, 0, 0));
+        var far = Put("Knight", Alliances.Player2, new Vector3(9, 0, 0));
+        p.Do("wait 0.2");
+        Assert.Equal(400 - 120 * 0.96f, k.Health, 2);
+        Assert.Equal(400f, far.Health);
+        Assert.Equal(0f, bomber.Health);
+    }
+
+    [Fact]
+    public void FeatsStunKnockbackChargeAndSuicide()
+    {
+        var p = Booted();
+        var golem = Put("Golem", Alliances.Player1, Vector3.zero);
+        var knight = Put("Knight", Alliances.Player2, new Vector3(1.5f, 0, 0));
+        var bomber = Put("Bomber", Alliances.Player2, new Vector3(-1.5f, 0, 0));
+        knight.GetComponent<BehaviourTreeOwner>().StartBehaviour();
+        new StunFeat().Apply(golem, knight, new FeatData { Type = FeatTypes.Stun, Modifier = 1 });
+        p.Do("wait 0.1");
+        Assert.False(knight.GetComponent<BehaviourTreeOwner>().isRunning);
+        p.Do("wait 1.1");
+        Assert.True(knight.GetComponent<BehaviourTreeOwner>().isRunning);
+        var x = knight.transform.position.x;
+        new KnockbackFeat().Apply(golem, knight, new FeatData { Modifier = 6 });
+        p.Do("wait 0.5");
+        Assert.True(knight.transform.position.x > x + 0.1f);
+        float hp = golem.Health;
+        knight.Data.Feats = new List<FeatData> { new FeatData { Type = FeatTypes.Charge, Chance = 1, Modifier = 2 } };
+        new ChargeFeat().Apply(knight, golem, knight.Data.Feats[0]);
+        Assert.Equal(hp - 2 * 40 * 0.9f, golem.Health, 2);
+        Assert.Equal(0f, knight.Data.Feats[0].Modifier);
+        new SuicideFeat().Apply(bomber, golem, new FeatData());
+        Assert.Equal(0f, bomber.Health);
+    }
+}
