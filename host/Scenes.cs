@@ -335,6 +335,7 @@ public static partial class Scenes
         BuildSlots(d, g);
         Fill(d, g);
         Group(canvas, ui.inGame_Gui, "inGame_Gui");
+        ui.gotShieldColor = Color.yellow; ui.noGotShieldColor = Color.gray;
         Btn("Restart_Btn", canvas, "Restart").onClick.AddPersistentListener(Root("DevCalls", typeof(DevCalls)).GetComponent<DevCalls>(), "RestartApplication");
         var go = Ui("gameOver_Gui", canvas).transform;
         ui.gameOver_Gui.continue_Btn = Btn("continue_Btn", go, "Continue");

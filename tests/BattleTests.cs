@@ -121,7 +121,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void AbilitiesHealRageRallyAndBreatheFire()
+    public void AbilitiesHealRageAndRally()
     {
         var p = Booted();
         var healer = Put("Healer", Alliances.Player1, Vector3.zero);
@@ -187,5 +187,75 @@ public class BattleTests
         Assert.Equal(0f, knight.Data.Feats[0].Modifier);
         new SuicideFeat().Apply(bomber, golem, new FeatData());
         Assert.Equal(0f, bomber.Health);
+    }
+
+    static T[] Active<T>(string name) where T : Unit => Object.FindObjectsOfType<T>().Where(u => u.name.StartsWith(name)).ToArray();
+
+    [Fact]
+    public void SummonsUnparkPooledMinionsAndADeathShowsItsEffectAndPowerLost()
+    {
+        var p = new Play(() => Timer.battleStarted = false);
+        p.Do("wait 8", "click deckMenu_Btn", "wait 1", "click Card - Golem", "click use_Btn", "wait 0.5", "click Card - Knight", "click battleMenu_Btn", "click Battle_Btn", "wait 16");
+        Assert.Equal(20, Object.FindObjectsOfType<Minion>(true).Count(m => !m.gameObject.activeSelf));
+        p.Do("wait 6", "click CardSlot0", MatchTests.Tap(new Vector3(0, 0, -5)), "wait 5", "click CardSlot5", MatchTests.Tap(new Vector3(0, 0, -14)));
+        var golem = Active<Unit>("Golem").Single(); var necro = Active<Unit>("Necromancer").Single();
+        for (int i = 0; i < 80 && Active<Minion>("Skeleton").Length == 0; i++) p.Do("wait 0.5");
+        var sk = Active<Minion>("Skeleton").Single();
+        int level = necro.GetComponent<AiSpawnController>().Level;
+        Assert.Equal(Mathf.Round(120 * Mathf.Pow(1.1f, level)), sk.Health);
+        Assert.Equal(Mathf.Round(15 * Mathf.Pow(1.1f, level)), sk.Data.Attack.Damage);
+        Assert.Equal(level, sk.GetComponent<AiSpawnController>().Level);
+        Assert.Contains(sk.gameObject, SpawnManager.Instance.SoldiersSpawned);
+        KillAll(new[] { sk.gameObject, golem.gameObject });
+        p.Do("wait 0.2");
+        Assert.False(sk.gameObject.activeSelf);
+        Assert.True(golem == null);
+        Assert.NotNull(GameObject.Find("BigDeath(Clone)"));
+        var rocks = Active<Minion>("Rockling");
+        Assert.Equal(3, rocks.Length);
+        Assert.All(rocks, r => Assert.Equal(Alliances.Player1, r.Data.Alliance));
+        var ui = Ui_Manager.Instance; var g = ui.inGame_Gui;
+        Assert.Equal(6 / 11f, g.barShieldProgressEnemy.fillAmount, 3);
+        Assert.Equal(ui.gotShieldColor, g.redShieldLeft.color);
+        Assert.Equal(ui.noGotShieldColor, g.redShieldCenter.color);
+        for (int i = 0; i < 30 && !sk.gameObject.activeSelf; i++) p.Do("wait 0.5");
+        Assert.Single(Active<Minion>("Skeleton"), sk);
+        Assert.False(p.Failed, p.Log);
+    }
+
+    [Fact]
+    public void TheClockRunningOutWithNeitherSideHalfDestroyedIsATie()
+    {
+        var calls = new List<(string id, float t)>();
+        var p = MatchTests.Search(calls, trophies: 100);
+        PlayerInfos.Instance.MyGeneralStats.Stats.Single(s => s.Name == "MatchTimeLimit").Value = "1";
+        p.Do("wait 2", "click CardSlot0", MatchTests.Tap(new Vector3(0, 0, -9)));
+        for (int i = 0; i < 80 && !Timer.battleStarted; i++) p.Do("wait 0.5");
+        var o = p.Do("wait 3", "show");
+        Assert.Equal(new[] { "Tie" }, calls.Select(c => c.id).Where(i => i == "Won" || i == "Lost" || i == "Tie"));
+        Assert.Contains("trophies_Txt: 0", o);
+        Assert.Equal(100, PlayerInfos.Instance.MyStats.TrophyPoints);
+        Assert.False(p.Failed, p.Log);
+    }
+
+    [Fact]
+    public void FireBreathAndLiquidFireBurnFoesInTheirCone()
+    {
+        var p = Booted();
+        var dragon = Put("Dragon", Alliances.Player2, Vector3.zero);
+        var burnt = Put("Knight", Alliances.Player1, new Vector3(0, 0, 3));
+        var behind = Put("Knight", Alliances.Player1, new Vector3(0, 0, -3));
+        var friend = Put("Knight", Alliances.Player2, new Vector3(1, 0, 3));
+        var alchemist = Put("Alchemist", Alliances.Player1, new Vector3(10, 0, 0));
+        var foe = Put("Knight", Alliances.Player2, new Vector3(10, 0, 6));
+        dragon.Data.Feats.Clear();
+        dragon.Target = burnt; alchemist.Target = foe;
+        p.Do("wait 6");
+        float Mod(Unit u) => Mathf.Pow(1.1f, u.GetComponent<AiSpawnController>().Level - 1);
+        Assert.InRange(burnt.Health, 400 - 20 * Mod(dragon) * 0.96f - 1, 400 - 20 * Mod(dragon) * 0.96f);
+        Assert.InRange(foe.Health, 400 - 15 * Mod(alchemist) * 0.96f - 1, 400 - 15 * Mod(alchemist) * 0.96f);
+        Assert.Equal(400f, behind.Health);
+        Assert.Equal(400f, friend.Health);
+        Assert.False(p.Failed, p.Log);
     }
 }
