@@ -26,11 +26,18 @@ public class Shell
     static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
     public Shell(TextWriter output) { o = output; }
 
+    // A fresh start, as in a new process: the game's static values back to their first ones, its static objects to none.
+    static readonly Dictionary<FieldInfo, object> Initial = typeof(Timer).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+        .SelectMany(t => t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.DeclaredOnly))
+        .Where(f => !f.IsLiteral && !f.IsInitOnly && (f.FieldType.IsValueType || f.FieldType == typeof(string) || typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)))
+        .ToDictionary(f => f, f => f.FieldType.IsValueType || f.FieldType == typeof(string) ? f.GetValue(null) : null);
+
     public static void Boot(Action beforeLoad = null)
     {
         Engine.Reset();
         foreach (var t in typeof(Engine).Assembly.GetTypes().Where(t => t.Name == "StandIn"))
             t.GetMethod("Reset", BindingFlags.Public | BindingFlags.Static)?.Invoke(null, null);
+        foreach (var f in Initial) f.Key.SetValue(null, f.Value);
         Resources.AddFolder(System.IO.Path.Combine(AppContext.BaseDirectory, "Resources"));
         Scenes.Register();
         Prefabs.Register();

@@ -36,6 +36,11 @@ public class ConnectionManager : MonoBehaviour
         NetworkManager.OnPlayerConnected += PlayerConnected;
     }
 
+    void OnDisable()
+    {
+        NetworkManager.OnPlayerConnected -= PlayerConnected;
+    }
+
     void PlayerConnected(PhotonPlayer PlayerIn)
     {
         if (Application.isEditor)

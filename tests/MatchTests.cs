@@ -10,7 +10,7 @@ public class MatchTests
     // Boots, clicks the battle button and collects the MainCall ids with their times.
     internal static Play Search(List<(string id, float t)> calls, int trophies = 0)
     {
-        var p = new Play(() => Timer.battleStarted = false);
+        var p = new Play();
         p.Do("wait 8");
         if (trophies > 0) PlayerInfos.Instance.MyStats.TrophyPoints = trophies;
         MainCallManager.OnCallMethod += v => calls.Add((v.ID, Time.time));
