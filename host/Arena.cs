@@ -16,6 +16,7 @@ public static partial class Scenes
     static void BuildSlots(InGameDeck_Gui d, Transform panel)
     {
         var slots = Ui("CardSlots", panel).transform;
+        var group = slots.gameObject.AddComponent<ToggleGroup>(); group.allowSwitchOff = true;
         for (int i = 0; i < DeckSize; i++)
         {
             var g = Ui("CardSlot" + i, slots);
@@ -27,7 +28,7 @@ public static partial class Scenes
             cs.EnergyHolder = Ui("EnergyHolder", g.transform);
             cs.EnergyText = Txt("EnergyText", cs.EnergyHolder.transform);
             tg.onValueChanged.AddListener(cs.Selected);
-            tg.onValueChanged.AddListener(on => { if (on) foreach (var o in slots.GetComponentsInChildren<Toggle>()) if (o != tg && o.isOn) o.isOn = false; });
+            tg.group = group;
             d.CardsImages.Add(img);
         }
     }
@@ -87,7 +88,6 @@ public static partial class Scenes
         Set(spawner, "troopSpawnPoint", am.AllArenas[0].Player2Spawners[0]);
         Set(spawner, "TutorialXml", Resources.Load<TextAsset>("Armies/Tutorial"));
         Set(spawner, "armyXmls", Resources.LoadAll<TextAsset>("Armies").Where(t => t.name != "Tutorial").ToArray());
-        if (PlayerInfos.Instance) Set(spawner, "cardsList", PlayerInfos.Instance.AllCards);
         Tutorial();
         foreach (var c in Known.ToList()) { ShareGuis(c); Fill(c); }
         Trees.Bind(Known_<AiManager>().GetComponent<NodeCanvas.Framework.GlobalBlackboard>());

@@ -98,7 +98,6 @@ public static partial class Scenes
         var nc = net.GetComponent<NetworkCalls>(); nc.AutoConnect = false; nc.isLocal = false;
         var p = infos.GetComponent<PlayerInfos>();
         Fill(p);
-        p.DevAllCards = p.AllCards; p.DevMyCards = p.MyCards; p.DevMyDeck = p.MyDeck; p.DevMyStats = p.MyStats; p.DevMyGeneralStats = p.MyGeneralStats;
 
         BuildLoading(load);
         ui.mainCanvas = canvas.GetComponent<Canvas>(); ui.mainGR = canvas.GetComponent<GraphicRaycaster>(); ui.canvasScaler = canvas.GetComponent<CanvasScaler>();

@@ -683,7 +683,7 @@ public class Ui_Manager : MonoBehaviour
                                 for (int j = 0; j < PlayerInfos.Instance.MyStats.MyCrates.Count; j++)
                                 {
                                     if (PlayerInfos.Instance.MyStats.MyCrates[j].placeId != -1)
-                                    battle_Gui.ChestSlots[PlayerInfos.Instance.MyStats.MyCrates[j].placeId].slot_Img.gameObject.GetComponent<CrateScript>().SendMessage("RefreshChest", SendMessageOptions.DontRequireReceiver);
+                                        battle_Gui.ChestSlots[PlayerInfos.Instance.MyStats.MyCrates[j].placeId].slot_Img.gameObject.GetComponent<CrateScript>().SendMessage("RefreshChest", SendMessageOptions.DontRequireReceiver);
                                 }
                             }
                         }

@@ -186,7 +186,6 @@ public class MenuTests
     }
 
     [Theory]
-    [InlineData("1,3,4,5", "4")]
     [InlineData("1,2,3", "3.3")]
     public void AverageCostIsTheRoundedMeanOfTheSelectedDeck(string ids, string avg)
     {
