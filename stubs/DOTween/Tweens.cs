@@ -140,7 +140,6 @@ namespace DG.Tweening
         }
 
         public static int KillAll(bool complete = false) { var all = tweens.ToArray(); foreach (var t in all) t.Kill(complete); return all.Length; }
-        public static int TotalPlayingTweens() { return tweens.Count(t => t.IsPlaying()); }
 
         internal static void Clear() { tweens.Clear(); driver = null; }
     }

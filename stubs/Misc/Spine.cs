@@ -18,7 +18,6 @@ namespace Spine
         {
             return tracks[trackIndex] = new TrackEntry { TrackIndex = trackIndex, Animation = animationName, Loop = loop };
         }
-        public TrackEntry GetCurrent(int trackIndex) { return tracks.TryGetValue(trackIndex, out var t) ? t : null; }
         public void ClearTracks() { tracks.Clear(); }
     }
 }

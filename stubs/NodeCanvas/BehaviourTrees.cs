@@ -65,53 +65,6 @@ namespace NodeCanvas.BehaviourTrees
         protected override Status OnExecute(BehaviourTree graph) { return Run(graph, Status.Failure); }
     }
 
-    // Children in order until one succeeds (Success) or all fail (Failure).
-    public class Selector : BTComposite
-    {
-        public Selector() { }
-        public Selector(params BTNode[] children) { nodes.AddRange(children); }
-        protected override Status OnExecute(BehaviourTree graph) { return Run(graph, Status.Success); }
-    }
-
-    // Runs its child again each time it ends, `repeatTimes` times (0 = forever, always Running).
-    public class Repeater : BTNode
-    {
-        public BTNode child;
-        public int repeatTimes;
-        int done;
-        public Repeater() { }
-        public Repeater(BTNode child, int repeatTimes = 0) { this.child = child; this.repeatTimes = repeatTimes; }
-        public override IEnumerable<BTNode> children { get { return child == null ? base.children : new[] { child }; } }
-        public override void Reset() { done = 0; base.Reset(); }
-
-        protected override Status OnExecute(BehaviourTree graph)
-        {
-            if (child == null) return Status.Failure;
-            var s = child.Execute(graph);
-            if (s == Status.Running) return s;
-            child.Reset();
-            if (repeatTimes > 0 && ++done >= repeatTimes) { done = 0; return s; }
-            return Status.Running;
-        }
-
-        internal override BTNode Clone() { var c = (Repeater)MemberwiseClone(); c.child = child?.Clone(); c.Reset(); return c; }
-    }
-
-    // Success and Failure swapped.
-    public class Inverter : BTNode
-    {
-        public BTNode child;
-        public Inverter() { }
-        public Inverter(BTNode child) { this.child = child; }
-        public override IEnumerable<BTNode> children { get { return child == null ? base.children : new[] { child }; } }
-        protected override Status OnExecute(BehaviourTree graph)
-        {
-            var s = child == null ? Status.Success : child.Execute(graph);
-            return s == Status.Success ? Status.Failure : s == Status.Failure ? Status.Success : s;
-        }
-        internal override BTNode Clone() { var c = (Inverter)MemberwiseClone(); c.child = child?.Clone(); c.Reset(); return c; }
-    }
-
     public class ActionNode : BTNode
     {
         public ActionTask action;

@@ -70,7 +70,6 @@ namespace NodeCanvas.Framework
             return v;
         }
 
-        public bool RemoveVariable(string varName) { return _variables.RemoveAll(v => v.name == varName) > 0; }
 
         internal override void OnCloned(UnityEngine.Object original)
         {
@@ -168,7 +167,6 @@ namespace NodeCanvas.Framework
         public Blackboard blackboard { get { return _blackboard; } }
         public virtual string name { get { return GetType().Name; } }
         protected virtual string info { get { return name; } }
-        public string summaryInfo { get { return info; } }
 
         public BBParameter[] GetParameters() { return ParamFields(GetType()).Select(f => (BBParameter)f.GetValue(this)).Where(p => p != null).ToArray(); }
 

@@ -37,7 +37,6 @@ public class PhotonPlayer
     public int ID { get; internal set; }
     public string NickName { get; set; }
     public bool IsLocal { get; }
-    public bool IsMasterClient { get { return PhotonNetwork.masterClient == this; } }
     public Hashtable CustomProperties { get; } = new Hashtable();
     public override string ToString() { return "#" + ID.ToString("00") + " '" + NickName + "'"; }
 }

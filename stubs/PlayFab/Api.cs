@@ -1,7 +1,6 @@
 // Stand-in for the PlayFab SDK's API entry points (PlayFabClientAPI, PlayFabServerAPI, settings, errors); not the real SDK.
 using System;
 using System.Collections.Generic;
-using System.Text;
 using PlayFab.ClientModels;
 using PlayFab.ServerModels;
 using PlayFab.SharedModels;
@@ -27,13 +26,6 @@ namespace PlayFab
         public Dictionary<string, List<string>> ErrorDetails;
         public object CustomData;
 
-        public string GenerateErrorReport()
-        {
-            var sb = new StringBuilder(ApiEndpoint + ": " + ErrorMessage);
-            if (ErrorDetails != null)
-                foreach (var d in ErrorDetails) sb.Append("\n" + d.Key + ": " + string.Join(", ", d.Value));
-            return sb.ToString();
-        }
     }
 
     public static class PlayFabClientAPI

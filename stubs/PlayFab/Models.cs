@@ -14,7 +14,6 @@ namespace PlayFab.Json
     public static class PlayFabSimpleJson
     {
         static readonly System.Text.Json.JsonSerializerOptions Opt = new System.Text.Json.JsonSerializerOptions { IncludeFields = true };
-        public static string SerializeObject(object o) => System.Text.Json.JsonSerializer.Serialize(o, o?.GetType() ?? typeof(object), Opt);
         public static T DeserializeObject<T>(string json) => System.Text.Json.JsonSerializer.Deserialize<T>(json, Opt);
     }
 }

@@ -85,7 +85,6 @@ namespace PlayFab
         }
 
         public static Player Account(string playFabId) => players.Find(p => p.PlayFabId == playFabId);
-        public static void Logout() => Session = null;
         public static List<CatalogItem> Catalog(string version) =>
             catalogs.TryGetValue(version ?? PrimaryCatalog, out var l) ? l.Select(Copy).ToList() : new List<CatalogItem>();
 

@@ -60,7 +60,6 @@ namespace UnityEngine.Purchasing
         public ProductMetadata metadata { get; }
         public bool availableToPurchase { get; internal set; } = true;
         public string transactionID { get; internal set; }
-        public bool hasReceipt { get { return transactionID != null; } }
         internal Product(ProductDefinition d, ProductMetadata m) { definition = d; metadata = m; }
     }
 

@@ -59,15 +59,10 @@ namespace UnityEngine
         internal static double timeD, unscaledD;
         static float ts = 1f;
         public static float time => (float)timeD;
-        public static float unscaledTime => (float)unscaledD;
         public static float realtimeSinceStartup => (float)unscaledD;
-        public static float timeSinceLevelLoad => (float)(timeD - SceneManagement.SceneManager.loadTime);
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float smoothDeltaTime => deltaTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime => time;
-        public static int frameCount => Engine.FrameCount;
         public static float timeScale { get => ts; set => ts = value < 0f ? throw new ArgumentException("timeScale must be >= 0") : value; }
         internal static void Advance()
         {
@@ -79,7 +74,6 @@ namespace UnityEngine
 
     public class YieldInstruction { }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
     public class WaitForSecondsRealtime : CustomYieldInstruction
     {
@@ -113,7 +107,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public static void print(object message) => Debug.Log(message);
-        public bool useGUILayout { get; set; } = true;
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {

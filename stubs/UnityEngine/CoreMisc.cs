@@ -25,7 +25,6 @@ namespace UnityEngine
         public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
         public static void LogError(object message) => Write(LogType.Error, message);
         public static void LogError(object message, Object context) => Write(LogType.Error, message);
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
         public static void LogException(Exception exception) => Write(LogType.Exception, exception);
         public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception);
         public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
@@ -34,8 +33,6 @@ namespace UnityEngine
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true) { }
         public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true) { }
-        public static void Break() { }
-        public static bool isDebugBuild => true;
     }
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
@@ -48,13 +45,9 @@ namespace UnityEngine
         internal static void Raise(string text, LogType type) => logMessageReceived?.Invoke(text, "", type);
         public static bool isEditor => false;
         public static bool isPlaying => true;
-        public static bool isMobilePlatform => false;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static string version => "1.0";
-        public static string unityVersion => "standin";
         public static string dataPath => Dir("Data");
-        public static string persistentDataPath => Dir("Persistent");
-        public static string temporaryCachePath => Dir("Cache");
         static string Dir(string n) { var d = Path.Combine(Path.GetTempPath(), "unity-standin", n); Directory.CreateDirectory(d); return d; }
         public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
         public static void Quit() { World.Broadcast("OnApplicationQuit", null); quitting?.Invoke(); }
@@ -63,9 +56,6 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static readonly string deviceUniqueIdentifier = Convert.ToHexString(System.Security.Cryptography.SHA1.HashData(System.Text.Encoding.UTF8.GetBytes(Environment.MachineName))).ToLowerInvariant();
-        public static string deviceModel => "Stand-in PC";
-        public static string deviceName => Environment.MachineName;
-        public static string operatingSystem => Environment.OSVersion.ToString();
     }
 
     public static class PlayerPrefs
@@ -78,7 +68,6 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) => prefs[key] = value;
         public static void SetString(string key, string value) => prefs[key] = value;
         public static bool HasKey(string key) => prefs.ContainsKey(key);
-        public static void DeleteKey(string key) => prefs.Remove(key);
         public static void DeleteAll() => prefs.Clear();
         public static void Save() { }
     }
@@ -91,7 +80,6 @@ namespace UnityEngine
         internal TextAsset(byte[] bytes, string name) { data = bytes; m_name = name; }
         public string text => System.Text.Encoding.UTF8.GetString(data).TrimStart('\uFEFF');
         public byte[] bytes => (byte[])data.Clone();
-        public long dataSize => data.Length;
         public override string ToString() => text;
     }
 
@@ -153,8 +141,6 @@ namespace UnityEngine
                 }
             return r.ToArray();
         }
-        public static void UnloadAsset(Object assetToUnload) { }
-        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Finish(); return op; }
     }
 
     public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
@@ -162,9 +148,7 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     public enum KeyCode
@@ -189,23 +173,15 @@ namespace UnityEngine
         public static Vector3 mousePosition => mouse;
         public static bool GetMouseButton(int button) => held[button];
         public static bool GetMouseButtonDown(int button) => held[button] && !prev[button];
-        public static bool GetMouseButtonUp(int button) => !held[button] && prev[button];
         public static float GetAxis(string axisName) => axisName == "Mouse ScrollWheel" ? scroll : axes.TryGetValue(axisName, out var v) ? v : 0f;
-        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
         public static bool GetKey(KeyCode key) => keys.Contains(key);
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key) && !prevKeys.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => !keys.Contains(key) && prevKeys.Contains(key);
-        public static bool anyKey => keys.Count > 0 || held.Any(h => h);
         public static bool touchSupported => false;
         public static int touchCount => 0;
         public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
-        public static Vector2 mouseScrollDelta => new Vector2(0f, scroll);
 
         public static void SetMouse(Vector3 position, bool button0Held) { mouse = position; held[0] = button0Held; }
-        public static void SetMouseButton(int button, bool isHeld) => held[button] = isHeld;
         public static void SetScroll(float delta) => scroll = delta;
-        public static void SetKey(KeyCode key, bool isHeld) { if (isHeld) keys.Add(key); else keys.Remove(key); }
-        public static void SetAxis(string axisName, float value) => axes[axisName] = value;
 
         internal static void EndFrame()
         {
@@ -237,11 +213,8 @@ namespace UnityEngine.SceneManagement
         internal Scene(int handle, int buildIndex, string name) { this.handle = handle; this.buildIndex = buildIndex; this.name = name; }
         public int buildIndex { get; }
         public string name { get; }
-        public int handleValue => handle;
         public bool isLoaded { get { int h = handle; return SceneManager.loaded.Any(s => s.handle == h); } }
-        public bool IsValid() => handle != 0;
         public GameObject[] GetRootGameObjects() { int h = handle; return World.gos.Where(g => !g.dead && !g.isPrefab && g.tr.m_parent == null && g.sceneHandle == h).ToArray(); }
-        public int rootCount => GetRootGameObjects().Length;
         public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
         public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
         public bool Equals(Scene o) => handle == o.handle;
@@ -255,18 +228,15 @@ namespace UnityEngine.SceneManagement
         internal static readonly List<Scene> loaded = new List<Scene>();
         static Scene active = Default();
         static int building, nextHandle = 1;
-        internal static double loadTime;
         static Scene Default() => new Scene(1, -1, "Untitled");
         internal static int CurrentHandle => building != 0 ? building : active.handle;
         internal static Scene ByHandle(int h) => loaded.Concat(new[] { active }).FirstOrDefault(s => s.handle == h, new Scene(0, -1, ""));
-        internal static void Clear() { builds.Clear(); loaded.Clear(); active = Default(); loaded.Add(active); building = 0; nextHandle = 1; loadTime = 0; }
+        internal static void Clear() { builds.Clear(); loaded.Clear(); active = Default(); loaded.Add(active); building = 0; nextHandle = 1; }
         static SceneManager() => loaded.Add(active);
 
         public static void Register(int buildIndex, string name, Action build) => builds[buildIndex] = (name, build);
         public static int sceneCount => loaded.Count;
-        public static int sceneCountInBuildSettings => builds.Count;
         public static Scene GetActiveScene() => active;
-        public static bool SetActiveScene(Scene scene) { if (!scene.isLoaded) return false; active = scene; return true; }
         public static Scene GetSceneAt(int index) => loaded[index];
         public static Scene GetSceneByBuildIndex(int buildIndex) => loaded.FirstOrDefault(s => s.buildIndex == buildIndex);
         public static Scene GetSceneByName(string name) => loaded.FirstOrDefault(s => s.name == name);
@@ -309,7 +279,7 @@ namespace UnityEngine.SceneManagement
                 if (mode == LoadSceneMode.Single)
                 {
                     foreach (var g in World.gos.ToArray()) if (!g.dead && g.tr.m_parent == null && !g.isPrefab && !g.ddol) World.DestroyNow(g);
-                    loaded.Clear(); active = s; loadTime = Time.timeD;
+                    loaded.Clear(); active = s;
                 }
                 loaded.Add(s);
                 int prev = building; building = s.handle;

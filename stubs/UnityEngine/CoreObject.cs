@@ -26,7 +26,6 @@ namespace UnityEngine
         internal string m_name = "";
         internal bool dead, destroying;
         public virtual string name { get => m_name; set => m_name = value; }
-        public int GetInstanceID() => id;
         public override int GetHashCode() => id;
         public override bool Equals(object other) => other is Object o ? this == o : other == null && dead;
         public override string ToString() => $"{name} ({GetType().FullName})";

@@ -4,26 +4,14 @@ using System;
 namespace UnityEngine.AI
 {
     public enum NavMeshPathStatus { PathComplete = 0, PathPartial = 1, PathInvalid = 2 }
-    public enum ObstacleAvoidanceType { NoObstacleAvoidance = 0, LowQualityObstacleAvoidance = 1, MedQualityObstacleAvoidance = 2, GoodQualityObstacleAvoidance = 3, HighQualityObstacleAvoidance = 4 }
-    public enum NavMeshObstacleShape { Capsule = 0, Box = 1 }
 
     public sealed class NavMeshPath
     {
         internal Vector3[] m_Corners = new Vector3[0];
         public Vector3[] corners => (Vector3[])m_Corners.Clone();
         public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
-        public int GetCornersNonAlloc(Vector3[] results) { int n = Math.Min(results.Length, m_Corners.Length); Array.Copy(m_Corners, results, n); return n; }
-        public void ClearCorners() { m_Corners = new Vector3[0]; status = NavMeshPathStatus.PathInvalid; }
     }
 
-    public struct NavMeshHit
-    {
-        public Vector3 position { get; set; }
-        public Vector3 normal { get; set; }
-        public float distance { get; set; }
-        public int mask { get; set; }
-        public bool hit { get; set; }
-    }
 
     public static class NavMesh
     {
@@ -34,31 +22,19 @@ namespace UnityEngine.AI
             path.status = NavMeshPathStatus.PathComplete;
             return true;
         }
-        public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
-        {
-            hit = new NavMeshHit { position = sourcePosition, hit = true, mask = 1 };
-            return true;
-        }
     }
 
     public sealed class NavMeshAgent : Behaviour
     {
         public float speed = 3.5f, angularSpeed = 120f, acceleration = 8f, stoppingDistance, radius = 0.5f, height = 2f, baseOffset;
         public int avoidancePriority = 50, areaMask = NavMesh.AllAreas;
-        public bool autoBraking = true, autoRepath = true, updatePosition = true, updateRotation = true, isStopped;
-        public ObstacleAvoidanceType obstacleAvoidanceType = ObstacleAvoidanceType.HighQualityObstacleAvoidance;
+        public bool updatePosition = true, updateRotation = true, isStopped;
         [NonSerialized] bool m_HasPath;
         [NonSerialized] Vector3 m_Destination;
         public Vector3 velocity { get; set; }
         public bool isOnNavMesh => isActiveAndEnabled;
         public bool hasPath => m_HasPath;
-        public bool pathPending => false;
-        public NavMeshPathStatus pathStatus => m_HasPath ? NavMeshPathStatus.PathComplete : NavMeshPathStatus.PathInvalid;
         public Vector3 destination { get => m_HasPath ? m_Destination : transform.position; set => SetDestination(value); }
-        public Vector3 nextPosition { get => transform.position; set { if (updatePosition) transform.position = value; } }
-        public Vector3 steeringTarget => m_HasPath ? m_Destination : transform.position;
-        public Vector3 desiredVelocity => velocity;
-        public float remainingDistance => m_HasPath ? Vector3.Distance(transform.position, m_Destination) : 0f;
         public NavMeshPath path { get { var p = new NavMeshPath(); if (m_HasPath) NavMesh.CalculatePath(transform.position, m_Destination, areaMask, p); return p; } }
         public bool SetDestination(Vector3 target)
         {
@@ -66,13 +42,11 @@ namespace UnityEngine.AI
             m_Destination = target; m_HasPath = true;
             return true;
         }
-        public bool SetPath(NavMeshPath p) { var c = p.m_Corners; if (c.Length == 0) { ResetPath(); return false; } return SetDestination(c[c.Length - 1]); }
         public bool CalculatePath(Vector3 targetPosition, NavMeshPath p) => NavMesh.CalculatePath(transform.position, targetPosition, areaMask, p);
         public void ResetPath() { m_HasPath = false; velocity = Vector3.zero; }
         public bool Warp(Vector3 newPosition) { transform.position = newPosition; ResetPath(); return true; }
         public void Move(Vector3 offset) => transform.position += offset;
         public void Stop() => isStopped = true;
-        public void Resume() => isStopped = false;
         void OnDisable() => ResetPath();
         void Update()
         {
@@ -92,8 +66,6 @@ namespace UnityEngine.AI
 
     public sealed class NavMeshObstacle : Behaviour
     {
-        public bool carving, carveOnlyStationary = true;
-        public NavMeshObstacleShape shape = NavMeshObstacleShape.Box;
         public Vector3 center, size = Vector3.one, velocity;
         public float radius = 0.5f, height = 1f, carvingMoveThreshold = 0.1f, carvingTimeToStationary = 0.5f;
     }

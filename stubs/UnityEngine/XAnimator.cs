@@ -8,7 +8,6 @@ namespace UnityEngine
 {
     public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
     public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
-    public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
 
     public class AnimatorControllerParameter
     {
@@ -34,14 +33,8 @@ namespace UnityEngine
         public float normalizedTime => m_Time;
         public float length => m_Length;
         public float speed => m_Speed;
-        public float speedMultiplier => 1f;
         public bool loop => true;
-        public int fullPathHash => m_Path;
-        public int shortNameHash => m_Name;
         public int nameHash => m_Path;
-        public int tagHash => m_Tag;
-        public bool IsName(string name) { int h = Animator.StringToHash(name); return h == m_Name || h == m_Path; }
-        public bool IsTag(string tag) => Animator.StringToHash(tag) == m_Tag;
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject
@@ -49,8 +42,6 @@ namespace UnityEngine
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateMove(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateIK(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
     public class Animator : Behaviour
@@ -63,9 +54,7 @@ namespace UnityEngine
         [NonSerialized] float m_Time;
         public RuntimeAnimatorController runtimeAnimatorController;
         public float speed = 1f;
-        public bool applyRootMotion;
         public AnimatorUpdateMode updateMode;
-        public AnimatorCullingMode cullingMode;
         // Non-Unity: the one state this stand-in plays (name, tag, length in seconds).
         public string StateName = "Base Layer.Idle", StateTag = "";
         public float StateLength = 1f;
@@ -83,10 +72,6 @@ namespace UnityEngine
         public T[] GetBehaviours<T>() where T : StateMachineBehaviour => m_Behaviours.OfType<T>().ToArray();
 
         public AnimatorControllerParameter[] parameters => m_Params.Where(p => p.declared).Select(p => new AnimatorControllerParameter { name = p.name, type = p.type, defaultBool = p.b, defaultFloat = p.f, defaultInt = p.i }).ToArray();
-        public int parameterCount => m_Params.Count(p => p.declared);
-        public AnimatorControllerParameter GetParameter(int index) => parameters[index];
-        public bool isInitialized => isActiveAndEnabled;
-        public int layerCount => 1;
 
         public static int StringToHash(string name)
         {
@@ -138,16 +123,12 @@ namespace UnityEngine
                 return new AnimatorStateInfo { m_Name = StringToHash(dot >= 0 ? StateName.Substring(dot + 1) : StateName), m_Path = StringToHash(StateName), m_Tag = StringToHash(StateTag), m_Time = m_Time, m_Length = StateLength, m_Speed = speed };
             }
         }
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => Info;
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => default;
-        public bool IsInTransition(int layerIndex) => false;
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
             Exit();
             if (!string.IsNullOrEmpty(stateName)) StateName = stateName.Contains('.') ? stateName : "Base Layer." + stateName;
             m_Time = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
         }
-        public void Rebind() { Exit(); m_Time = 0f; }
 
         void Each(Action<StateMachineBehaviour, AnimatorStateInfo> a)
         {

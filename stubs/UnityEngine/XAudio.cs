@@ -27,10 +27,8 @@ namespace UnityEngine
         public bool mute, loop, playOnAwake = true, ignoreListenerVolume, ignoreListenerPause, bypassEffects;
         public int priority = 128;
         public float spatialBlend, panStereo, minDistance = 1f, maxDistance = 500f;
-        public Audio.AudioMixerGroup outputAudioMixerGroup;
         float m_Volume = 1f, m_Pitch = 1f;
         public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
-        public float pitch { get => m_Pitch; set => m_Pitch = value; }
         [NonSerialized] bool m_Playing, m_Paused;
         [NonSerialized] double m_Start, m_PausedAt;
         // Non-Unity: the last clip given to PlayOneShot and how many one-shots were played.
@@ -53,11 +51,8 @@ namespace UnityEngine
             set => m_Start = (m_Paused ? m_PausedAt : Now) - value / Math.Max(Math.Abs(m_Pitch), 1e-6f);
         }
         // Non-Unity: the volume heard (listener volume applied unless ignoreListenerVolume; mute gives 0).
-        public float EffectiveVolume => mute ? 0f : m_Volume * (ignoreListenerVolume ? 1f : AudioListener.volume);
         public void Play() => PlayAt(0.0);
         public void Play(ulong delay) => PlayAt(delay / 44100.0);
-        public void PlayDelayed(float delay) => PlayAt(delay);
-        public void PlayScheduled(double time) => PlayAt(Math.Max(0.0, time - Now));
         void PlayAt(double delay)
         {
             if (!isActiveAndEnabled) { Debug.LogWarning("Can not play a disabled audio source"); return; }
@@ -67,7 +62,6 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip clip, float volumeScale) { if (clip != null && isActiveAndEnabled) { LastOneShot = clip; OneShotCount++; } }
         public void Stop() { m_Playing = false; m_Paused = false; }
         public void Pause() { if (m_Playing && !m_Paused) { m_Paused = true; m_PausedAt = Now; } }
-        public void UnPause() { if (m_Paused) { m_Start += Now - m_PausedAt; m_Paused = false; } }
         void OnEnable() { if (playOnAwake && clip != null) Play(); }
         void OnDisable() => Stop();
     }
@@ -80,7 +74,6 @@ namespace UnityEngine.Audio
         readonly System.Collections.Generic.Dictionary<string, float> values = new System.Collections.Generic.Dictionary<string, float>();
         public bool SetFloat(string name, float value) { values[name] = value; return true; }
         public bool GetFloat(string name, out float value) => values.TryGetValue(name, out value);
-        public bool ClearFloat(string name) => values.Remove(name);
     }
     public class AudioMixerGroup : Object { public AudioMixer audioMixer; }
 }

@@ -9,23 +9,17 @@ namespace UnityEngine
         static Screen() { Engine.Resetting += () => SetResolution(1920, 1080, true); }
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
-        public static float dpi => 96f;
         public static bool fullScreen { get; set; } = true;
         public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; fullScreen = fullscreen; }
     }
 
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     public sealed class Camera : Behaviour
     {
         public float fieldOfView = 60f, orthographicSize = 5f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth;
         public bool orthographic;
-        public int cullingMask = -1;
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         public Rect rect = new Rect(0, 0, 1, 1);
         public static Camera[] allCameras => FindObjectsOfType<Camera>().Where(c => c.enabled).OrderBy(c => c.depth).ToArray();
-        public static int allCamerasCount => allCameras.Length;
         public static Camera main { get { var all = allCameras; return all.FirstOrDefault(c => c.CompareTag("MainCamera")) ?? all.FirstOrDefault(); } }
         public static Camera current => main;
         public int pixelWidth => (int)(Screen.width * rect.width);
@@ -55,6 +49,5 @@ namespace UnityEngine
             var l = orthographic ? new Vector3(nx * orthographicSize * aspect, ny * orthographicSize, v.z) : new Vector3(nx * Tan * aspect * v.z, ny * Tan * v.z, v.z);
             return t.position + t.rotation * l;
         }
-        public Vector3 ScreenToWorldPoint(Vector3 p) => ViewportToWorldPoint(ScreenToViewportPoint(p));
     }
 }

@@ -42,14 +42,10 @@ namespace UnityEngine.Events
     {
         public List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
         [NonSerialized] internal List<Delegate> calls = new List<Delegate>();
-        public int GetPersistentEventCount() => m_PersistentCalls.Count;
-        public string GetPersistentMethodName(int index) => m_PersistentCalls[index].methodName;
-        public Object GetPersistentTarget(int index) => m_PersistentCalls[index].target;
         public void AddPersistentListener(Object target, string methodName) => m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
         public void AddPersistentListener(Object target, string methodName, string argument) => m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, stringArgument = argument });
         public void AddPersistentListener(Object target, string methodName, Object argument) => m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, objectArgument = argument });
         public void AddPersistentListener(Object target, string methodName, bool argument) => m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, boolArgument = argument });
-        public void RemoveAllListeners() => calls.Clear();
         internal void Add(Delegate d) { if (d != null) calls.Add(d); }
         internal void Remove(Delegate d) { int i = calls.LastIndexOf(d); if (i >= 0) calls.RemoveAt(i); }
         internal void Fire(object arg, Action<Delegate> call)

@@ -49,12 +49,8 @@ namespace UnityEngine.Assertions
             if (raiseExceptions) throw new AssertionException(message, user);
             Debug.LogError("Assertion failed. " + message + (user == null ? "" : " " + user));
         }
-        public static void IsTrue(bool condition, string message = null) { if (!condition) Fail("Value was False", message); }
-        public static void IsFalse(bool condition, string message = null) { if (condition) Fail("Value was True", message); }
         public static void IsNull(object value, string message = null) { if (!(value == null || (value is Object o && o == null))) Fail($"Value was not Null ({value})", message); }
-        public static void IsNotNull(object value, string message = null) { if (value == null || (value is Object o && o == null)) Fail("Value was Null", message); }
         public static void AreEqual<T>(T expected, T actual, string message = null) { if (!Equals(expected, actual)) Fail($"Values are not equal. Expected: {expected} == {actual}", message); }
         public static void AreNotEqual<T>(T expected, T actual, string message = null) { if (Equals(expected, actual)) Fail($"Values are equal. Expected: {expected} != {actual}", message); }
-        public static void AreApproximatelyEqual(float expected, float actual, float tolerance = 1e-5f, string message = null) { if (Math.Abs(expected - actual) > tolerance) Fail($"Values are not close enough. Expected: {expected} == {actual}", message); }
     }
 }

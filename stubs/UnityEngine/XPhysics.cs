@@ -35,11 +35,8 @@ namespace UnityEngine
         public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
         static readonly string[] names = new string[32];
         static LayerMask() { names[0] = "Default"; names[1] = "TransparentFX"; names[2] = "Ignore Raycast"; names[4] = "Water"; names[5] = "UI"; }
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] ?? "" : "";
         public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName);
-        public static int GetMask(params string[] layerNames) { int m = 0; foreach (var n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
         // Non-Unity: name a user layer (the project's Tags and Layers settings).
-        public static void SetLayerName(int layer, string name) => names[layer] = name;
     }
 
     public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
@@ -59,7 +56,6 @@ namespace UnityEngine
         // Closest point of the solid to p (p itself when inside).
         internal virtual Vector3 Closest(Vector3 p) => WorldCenter;
         internal virtual bool RayHit(Vector3 o, Vector3 d, out float t, out Vector3 n) { t = 0; n = Vector3.zero; return false; }
-        public Vector3 ClosestPoint(Vector3 position) => Closest(position);
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = default;
@@ -132,7 +128,7 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public float mass = 1f, drag, angularDrag = 0.05f;
-        public bool isKinematic, useGravity = true, detectCollisions = true;
+        public bool isKinematic;
         public Vector3 velocity, angularVelocity;
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
@@ -150,8 +146,6 @@ namespace UnityEngine
             }
         }
         public void MovePosition(Vector3 p) => transform.position = p;
-        public void MoveRotation(Quaternion r) => transform.rotation = r;
-        public void Sleep() { velocity = angularVelocity = Vector3.zero; }
         void Update()
         {
             if (isKinematic || velocity == Vector3.zero) return;
@@ -164,7 +158,7 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = -5, AllLayers = -1;
+        public const int DefaultRaycastLayers = -5, AllLayers = -1;
         public static bool queriesHitTriggers = true;
         static IEnumerable<Collider> Candidates(int mask, QueryTriggerInteraction q)
         {
@@ -209,7 +203,6 @@ namespace UnityEngine
             foreach (var c in OverlapSphere(position, radius, layerMask, q)) { if (n >= results.Length) break; results[n++] = c; }
             return n;
         }
-        public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => OverlapSphere(position, radius, layerMask, q).Length > 0;
 
         public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
         {
@@ -232,11 +225,5 @@ namespace UnityEngine
             return l.ToArray();
         }
         public static RaycastHit[] SphereCastAll(Ray ray, float radius, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => SphereCastAll(ray.origin, radius, ray.direction, maxDistance, layerMask, q);
-        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
-        {
-            var hits = SphereCastAll(origin, radius, direction, maxDistance, layerMask, q);
-            hitInfo = hits.OrderBy(h => h.distance).FirstOrDefault();
-            return hits.Length > 0;
-        }
     }
 }

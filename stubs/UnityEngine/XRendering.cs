@@ -8,8 +8,6 @@ namespace UnityEngine
     public enum TextAlignment { Left = 0, Center = 1, Right = 2 }
     public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 
     public sealed class Shader : Object
     {
@@ -18,7 +16,6 @@ namespace UnityEngine
         {
             lock (known) { if (!known.TryGetValue(name ?? "", out var s)) known[name ?? ""] = s = new Shader { name = name ?? "" }; return s; }
         }
-        public static int PropertyToID(string name) => Animator.StringToHash(name);
     }
 
     public class Material : Object
@@ -29,8 +26,6 @@ namespace UnityEngine
         public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
         public Material(Material source) { name = source.name; shader = source.shader; renderQueue = source.renderQueue; foreach (var kv in source.props) props[kv.Key] = kv.Value; }
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-        public bool HasProperty(string name) => props.ContainsKey(name);
         T Get<T>(string n, T d) => props.TryGetValue(n, out var v) && v is T t ? t : d;
         public void SetColor(string name, Color value) => props[name] = value;
         public Color GetColor(string name) => Get(name, Color.white);
@@ -40,15 +35,12 @@ namespace UnityEngine
         public int GetInt(string name) => (int)Get(name, 0f);
         public void SetTexture(string name, Texture value) => props[name] = value;
         public Texture GetTexture(string name) => Get<Texture>(name, null);
-        public void CopyPropertiesFromMaterial(Material mat) { foreach (var kv in mat.props) props[kv.Key] = kv.Value; }
     }
 
     public class Texture : Object
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode;
     }
 
     public sealed class Texture2D : Texture
@@ -65,7 +57,6 @@ namespace UnityEngine
             width = height = 8;
             return false;
         }
-        public byte[] EncodeToPNG() => ImageBytes;
         public void Apply() { }
         static bool ReadSize(byte[] d, out int w, out int h)
         {
@@ -119,7 +110,6 @@ namespace UnityEngine
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public bool isVisible => m_Enabled && gameObject.activeInHierarchy;
         public int sortingOrder;
-        public string sortingLayerName = "Default";
         public Material sharedMaterial { get => m_Shared.Length > 0 ? m_Shared[0] : null; set { if (m_Shared.Length == 0) m_Shared = new Material[1]; m_Shared[0] = value; m_Instanced = false; } }
         public Material[] sharedMaterials { get => (Material[])m_Shared.Clone(); set { m_Shared = (Material[])(value ?? new Material[0]).Clone(); m_Instanced = false; } }
         void Instance()
@@ -146,7 +136,6 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
     }
 
     public sealed class TextMesh : Component
@@ -157,8 +146,6 @@ namespace UnityEngine
         public FontStyle fontStyle;
         public TextAlignment alignment;
         public TextAnchor anchor;
-        public float characterSize = 1f, lineSpacing = 1f, offsetZ;
-        public bool richText = true;
         public UI.Font font;
     }
 
@@ -166,7 +153,7 @@ namespace UnityEngine
     public sealed class ParticleSystem : Component
     {
         float m_Duration = 5f, m_SimSpeed = 1f;
-        bool m_Loop = true, m_PlayOnAwake = true, m_Emit = true;
+        bool m_Loop = true, m_PlayOnAwake = true;
         [NonSerialized] bool m_Playing, m_Paused;
         [NonSerialized] float m_Start, m_PausedAt;
         // Non-Unity: how many times Play and Clear were called.
@@ -178,16 +165,8 @@ namespace UnityEngine
             public float duration { get => ps.m_Duration; set => ps.m_Duration = value; }
             public bool loop { get => ps.m_Loop; set => ps.m_Loop = value; }
             public bool playOnAwake { get => ps.m_PlayOnAwake; set => ps.m_PlayOnAwake = value; }
-            public float simulationSpeed { get => ps.m_SimSpeed; set => ps.m_SimSpeed = value; }
-        }
-        public struct EmissionModule
-        {
-            readonly ParticleSystem ps;
-            internal EmissionModule(ParticleSystem p) { ps = p; }
-            public bool enabled { get => ps.m_Emit; set => ps.m_Emit = value; }
         }
         public MainModule main => new MainModule(this);
-        public EmissionModule emission => new EmissionModule(this);
         public float duration => m_Duration;
         public float time => !m_Playing ? 0f : m_Loop ? Elapsed % Math.Max(m_Duration, 1e-6f) : Math.Min(Elapsed, m_Duration);
         float Elapsed => ((m_Paused ? m_PausedAt : Time.time) - m_Start) * m_SimSpeed;
@@ -202,7 +181,6 @@ namespace UnityEngine
         }
         public bool isPaused => m_Paused;
         public bool isStopped => !isPlaying && !m_Paused;
-        public bool isEmitting => isPlaying && m_Emit;
         IEnumerable<ParticleSystem> Systems(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
         public void Play() => Play(true);
         public void Play(bool withChildren) { foreach (var p in Systems(withChildren)) p.PlayOne(); }
@@ -229,6 +207,5 @@ namespace UnityEngine
         public static void DrawWireSphere(Vector3 center, float radius) { }
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawRay(Vector3 from, Vector3 direction) { }
-        public static void DrawIcon(Vector3 center, string name, bool allowScaling = true) { }
     }
 }

@@ -11,7 +11,6 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public enum Axis { Horizontal = 0, Vertical = 1 }
-        public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
         Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f), m_AnchorMax = new Vector2(0.5f, 0.5f), m_Pivot = new Vector2(0.5f, 0.5f), m_SizeDelta = new Vector2(100f, 100f);
         public Vector2 anchorMin { get => m_AnchorMin; set => m_AnchorMin = value; }
         public Vector2 anchorMax { get => m_AnchorMax; set => m_AnchorMax = value; }
@@ -41,11 +40,6 @@ namespace UnityEngine
         {
             get { var lp = localPosition; return new Vector2(lp.x, lp.y) - AnchorRef; }
             set { var r = AnchorRef + value; localPosition = new Vector3(r.x, r.y, localPosition.z); }
-        }
-        public Vector3 anchoredPosition3D
-        {
-            get { var a = anchoredPosition; return new Vector3(a.x, a.y, localPosition.z); }
-            set { anchoredPosition = new Vector2(value.x, value.y); localPosition = new Vector3(localPosition.x, localPosition.y, value.z); }
         }
         public Vector2 offsetMin
         {
@@ -111,13 +105,9 @@ namespace UnityEngine
         public RenderMode renderMode = RenderMode.ScreenSpaceOverlay;
         public Camera worldCamera;
         public int sortingOrder;
-        public bool overrideSorting, pixelPerfect;
         public float planeDistance = 100f;
         public float scaleFactor { get; private set; } = 1f;
-        public static event Action willRenderCanvases;
         public bool isRootCanvas { get { for (var t = transform.parent; t != null; t = t.parent) if (t.GetComponent<Canvas>() != null) return false; return true; } }
-        public Canvas rootCanvas { get { var r = this; for (var t = transform.parent; t != null; t = t.parent) { var c = t.GetComponent<Canvas>(); if (c != null) r = c; } return r; } }
-        public static void ForceUpdateCanvases() { foreach (var c in FindObjectsOfType<Canvas>()) c.Fit(); willRenderCanvases?.Invoke(); }
         void OnEnable() => Fit();
         void LateUpdate() => Fit();
         internal void Fit()
@@ -154,13 +144,6 @@ namespace UnityEngine
                 }
             return true;
         }
-        // Non-Unity: the product of alpha of the groups that apply to t.
-        public static float EffectiveAlpha(Transform t)
-        {
-            float a = 1f;
-            Allows(t, g => { a *= g.alpha; return true; });
-            return a;
-        }
     }
 }
 
@@ -173,7 +156,7 @@ namespace UnityEngine.UI
         public ScaleMode uiScaleMode = ScaleMode.ConstantPixelSize;
         public ScreenMatchMode screenMatchMode = ScreenMatchMode.MatchWidthOrHeight;
         public Vector2 referenceResolution = new Vector2(800f, 600f);
-        public float matchWidthOrHeight, scaleFactor = 1f, referencePixelsPerUnit = 100f;
+        public float matchWidthOrHeight, scaleFactor = 1f;
         void OnEnable() => GetComponent<Canvas>()?.Fit();
         internal float ComputeScale()
         {
@@ -192,21 +175,7 @@ namespace UnityEngine.UI
 
     public class GraphicRaycaster : BaseRaycaster
     {
-        public bool ignoreReversedGraphics = true;
         public override Camera eventCamera { get { var c = GetComponent<Canvas>(); return c == null || c.renderMode == RenderMode.ScreenSpaceOverlay ? null : c.worldCamera; } }
-        public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
-        {
-            var canvas = GetComponent<Canvas>();
-            if (canvas == null || !canvas.isActiveAndEnabled) return;
-            var gs = canvas.GetComponentsInChildren<Graphic>();
-            for (int i = 0; i < gs.Length; i++)
-            {
-                var g = gs[i];
-                if (!g.raycastTarget || !g.isActiveAndEnabled || g.canvas != canvas || !EventSystem.IsReachable(g.gameObject)) continue;
-                if (!RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, eventData.position, eventCamera)) continue;
-                resultAppendList.Add(new RaycastResult { gameObject = g.gameObject, module = this, depth = i, sortingOrder = canvas.sortingOrder, screenPosition = eventData.position, worldPosition = g.transform.position, index = resultAppendList.Count });
-            }
-        }
     }
 
     [RequireComponent(typeof(RectTransform))]
@@ -220,20 +189,10 @@ namespace UnityEngine.UI
         public RectTransform rectTransform => transform as RectTransform;
         public Canvas canvas { get { for (var t = transform; t != null; t = t.parent) { var c = t.GetComponent<Canvas>(); if (c != null && c.isActiveAndEnabled) return c; } return null; } }
         public int depth => canvas == null ? -1 : Array.IndexOf(canvas.GetComponentsInChildren<Graphic>(), this);
-        public virtual void SetAllDirty() { }
         public virtual void SetNativeSize() { }
-        public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) => color = useAlpha ? targetColor : new Color(targetColor.r, targetColor.g, targetColor.b, color.a);
         public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { var c = color; c.a = alpha; color = c; }
-        // Non-Unity: whether it would be seen: active and enabled, every Canvas above enabled, not faded out.
-        public bool IsShown()
-        {
-            if (!isActiveAndEnabled || m_Color.a <= 0f || CanvasGroup.EffectiveAlpha(transform) <= 0f) return false;
-            for (var t = transform; t != null; t = t.parent) { var c = t.GetComponent<Canvas>(); if (c != null && !c.enabled) return false; }
-            return true;
-        }
-        public virtual bool Raycast(Vector2 sp, Camera eventCamera) => isActiveAndEnabled && RectTransformUtility.RectangleContainsScreenPoint(rectTransform, sp, eventCamera);
     }
-    public abstract class MaskableGraphic : Graphic { public bool maskable = true; }
+    public abstract class MaskableGraphic : Graphic { }
 
     public class Font : Object
     {
@@ -250,36 +209,18 @@ namespace UnityEngine.UI
         public int fontSize = 14;
         public FontStyle fontStyle;
         public TextAnchor alignment;
-        public bool supportRichText = true, resizeTextForBestFit, alignByGeometry;
-        public int resizeTextMinSize = 10, resizeTextMaxSize = 40;
-        public float lineSpacing = 1f;
-        public HorizontalWrapMode horizontalOverflow;
-        public VerticalWrapMode verticalOverflow;
-        public float preferredWidth => text.Length * fontSize * 0.5f;
-        public float preferredHeight => fontSize * (1 + text.Split('\n').Length - 1) * lineSpacing;
     }
-    public enum HorizontalWrapMode { Wrap = 0, Overflow = 1 }
-    public enum VerticalWrapMode { Truncate = 0, Overflow = 1 }
 
     public class Image : MaskableGraphic
     {
         public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
-        public enum FillMethod { Horizontal = 0, Vertical = 1, Radial90 = 2, Radial180 = 3, Radial360 = 4 }
         [SerializeField] Sprite m_Sprite;
         [SerializeField] float m_FillAmount = 1f;
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
-        public Sprite overrideSprite { get => m_Override ?? m_Sprite; set => m_Override = value; }
-        Sprite m_Override;
         public Type type;
-        public FillMethod fillMethod = FillMethod.Radial360;
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
-        public bool fillClockwise = true, preserveAspect, fillCenter = true;
-        public int fillOrigin;
-        public float alphaHitTestMinimumThreshold;
         public override void SetNativeSize() { if (m_Sprite != null && rectTransform != null) rectTransform.sizeDelta = m_Sprite.rect.size; }
     }
-
-    public class RawImage : MaskableGraphic { public Texture texture; public Rect uvRect = new Rect(0, 0, 1, 1); }
 
     [Serializable]
     public struct ColorBlock
@@ -375,13 +316,10 @@ namespace UnityEngine.UI
         [SerializeField] float m_MinValue, m_MaxValue = 1f, m_Value;
         [SerializeField] bool m_WholeNumbers;
         public SliderEvent onValueChanged = new SliderEvent();
-        public RectTransform fillRect, handleRect;
         public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, true); } }
         public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, true); } }
-        public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value, true); } }
         public float value { get => m_Value; set => Set(value, true); }
         public float normalizedValue { get => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, m_Value); set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
-        public void SetValueWithoutNotify(float input) => Set(input, false);
         void Set(float input, bool notify)
         {
             float v = Mathf.Clamp(input, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
@@ -402,8 +340,8 @@ namespace UnityEngine.UI
     {
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
         public RectTransform content, viewport;
-        public bool horizontal = true, vertical = true, inertia = true;
-        public float scrollSensitivity = 1f, decelerationRate = 0.135f, elasticity = 0.1f;
+        public bool horizontal = true, vertical = true;
+        public float scrollSensitivity = 1f;
         public Vector2 velocity { get; set; }
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
         RectTransform View => viewport != null ? viewport : transform as RectTransform;
@@ -464,7 +402,6 @@ namespace UnityEngine.UI
     public class InputField : Selectable, IPointerClickHandler, ISubmitHandler
     {
         public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-        public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         [SerializeField] string m_Text = "";
@@ -472,13 +409,11 @@ namespace UnityEngine.UI
         public Graphic placeholder;
         public int characterLimit;
         public ContentType contentType;
-        public LineType lineType;
         public bool readOnly;
         public SubmitEvent onEndEdit = new SubmitEvent();
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         public bool isFocused { get; private set; }
         public string text { get => m_Text; set => Set(value, true); }
-        public void SetTextWithoutNotify(string input) => Set(input, false);
         void Set(string value, bool notify)
         {
             value ??= "";
