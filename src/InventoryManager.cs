@@ -252,6 +252,7 @@ public class InventoryManager : MonoBehaviour {
                     }
 
                     PlayerInfos.Instance.MyCards.AllCards[cardIndex].Card = theCard;
+                    PlayerInfos.Instance.MyCards.AllCards[cardIndex].InstanceId = result.Inventory[a].ItemInstanceId;
                     // Ammount is the remaining uses minus one, so 5 uses gives 4. Value throws if
                     // the item has no use count.
                     PlayerInfos.Instance.MyCards.AllCards[cardIndex].Ammount = result.Inventory[a].RemainingUses.Value - 1;

@@ -82,20 +82,19 @@ public class MenuTests
     public void CardInfoShowsTheStatsAndUpgradeLevelsTheCardUp()
     {
         var p = Boot();
-        Me.Inventory.First(i => i.ItemId == "1").RemainingUses = 3;
-        UnityEngine.SceneManagement.SceneManager.LoadScene(0);
-        p.Do("wait 4");
-        var shown = p.Do("click deckMenu_Btn", "wait 1", "click Card - Knight", "click info_Btn", "wait 0.2", "show");
-        foreach (var s in new[] { "name_Txt: Knight", "rarity_Txt: Common", "level_Txt: LEVEL : 1", "damage_Txt: 40", "health_Txt: 400", "speed_Txt: 3.5", "hitSpeed_Txt: 1.2", "cardsAmount_Txt: 2/2", "upgrade_Txt: 5" })
+        // First session: the seeded stand-in's two hero packs give the starting Bomber two copies.
+        p.Do("click shopMenu_Btn", "wait 1", "click heroPack_200", "wait 1", "click closeReward_Btn", "click heroPack_200", "wait 1", "click closeReward_Btn");
+        var shown = p.Do("click deckMenu_Btn", "wait 1", "click Card - Bomber", "click info_Btn", "wait 0.2", "show");
+        foreach (var s in new[] { "name_Txt: Bomber", "rarity_Txt: Common", "level_Txt: LEVEL : 1", "damage_Txt: 20", "health_Txt: 120", "speed_Txt: 4.5", "hitSpeed_Txt: 1", "cardsAmount_Txt: 2/2", "upgrade_Txt: 5" })
             Assert.Contains(s, shown);
-        Assert.Contains("damagePerSecond_Txt: 24", shown);
+        Assert.Contains("damagePerSecond_Txt: 13", shown);
         shown = p.Do("click upgrade_Btn", "wait 1", "show");
         Assert.Contains("coins_Txt: 995", shown);
         Assert.Contains("exp_Txt: 4/100", shown);
         Assert.Contains("Level_Txt: LEVEL : 2", shown);
-        var card = PlayerInfos.Instance.MyCards.RetCard("1");
+        var card = PlayerInfos.Instance.MyCards.RetCard("10");
         Assert.Equal((2, 0), (card.Level, card.Ammount));
-        var item = Me.Inventory.First(i => i.ItemId == "1");
+        var item = Me.Inventory.First(i => i.ItemId == "10");
         Assert.Equal(1, item.RemainingUses);
         Assert.Equal("2", item.CustomData["Level"]);
         Assert.Equal(995, Me.Currency["EC"]);
