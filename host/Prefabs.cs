@@ -101,6 +101,7 @@ public static class Prefabs
         };
         Scenes_Set(unit, "_data", data);
         unit.Data = data;
+        g.GetComponent<Rigidbody>().drag = 4;
         var agent = g.GetComponent<NavMeshAgent>(); agent.speed = data.MovementSpeed; agent.stoppingDistance = data.Attack.Range;
         var s = F(c, "Scale", 1); g.transform.localScale = new Vector3(s, s, s);
         foreach (var m in g.GetComponents<MonoBehaviour>()) Fill(m);

@@ -91,6 +91,7 @@ public class CrownChest:MonoBehaviour {
 		if (SendTimeCrownChest)
 		{									
 			int curCrownPR = PlayerInfos.Instance.MyStats.CrownPoints - PlayerInfos.Instance.MyGeneralStats.RetValueNum ("CrownsLimit",10);
+			PlayerInfos.Instance.MyStats.CrownPoints = curCrownPR;
 			My_General.MessageValues Values = new My_General.MessageValues ();
 			Values.Strings.Add ("CrownPoints");
 			Values.Strings.Add (curCrownPR.ToString());

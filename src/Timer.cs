@@ -517,9 +517,9 @@ public class Timer : Photon.MonoBehaviour
             values = new MessageValues()
         };
 
+        BattleTimerRoutine();
         MainCallManager.Instance.CallTheMethod(sendCallValues);
 
-        BattleTimerRoutine();
         RPCManager.Instance.SendMessage("RefreshPowerText", SendMessageOptions.DontRequireReceiver);
 	}
 

@@ -158,9 +158,29 @@ public class BattleTests
         var k = Put("Knight", Alliances.Player2, new Vector3(1, 0, 0));
         var far = Put("Knight", Alliances.Player2, new Vector3(9, 0, 0));
         p.Do("wait 0.2");
+        Assert.Equal(400f, k.Health);
+        KillAll(new[] { bomber.gameObject });
         Assert.Equal(400 - 120 * 0.96f, k.Health, 2);
         Assert.Equal(400f, far.Health);
-        Assert.Equal(0f, bomber.Health);
+        Assert.False(p.Failed, p.Log);
+    }
+
+    [Fact]
+    public void AUnitRalliedThenGoneLeavesTheWarlordMortal()
+    {
+        var p = Booted();
+        var lord = Put("Warlord", Alliances.Player1, Vector3.zero);
+        var ally = Put("Knight", Alliances.Player1, new Vector3(1, 0, 0));
+        var foe = Put("Knight", Alliances.Player2, new Vector3(0, 0, 3));
+        Object.Destroy(Put("Knight", Alliances.Player2, new Vector3(30, 0, 0)).gameObject);
+        lord.Target = foe;
+        p.Do("wait 3");
+        Assert.Equal(1.2f * 40, ally.Damage, 3);
+        Object.Destroy(ally.gameObject);
+        p.Do("wait 1");
+        KillAll(new[] { lord.gameObject });
+        Assert.False(lord.GetComponent<BehaviourTreeOwner>().isRunning);
+        Assert.False(p.Failed, p.Log);
     }
 
     [Fact]

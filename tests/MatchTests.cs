@@ -88,6 +88,17 @@ public class MatchTests
     }
 
     [Fact]
+    public void AMatchWithNoTroopsIsBookedOnceAsALoss()
+    {
+        var calls = new List<(string id, float t)>();
+        var p = Search(calls, trophies: 30);
+        p.Do("wait 130");
+        Assert.Equal(new[] { "Lost" }, calls.Select(c => c.id).Where(i => i == "Won" || i == "Lost" || i == "Tie"));
+        Assert.Equal(20, PlayerInfos.Instance.MyStats.TrophyPoints);
+        Assert.False(p.Failed, p.Log);
+    }
+
+    [Fact]
     public void AWinBooksTrophiesCrownsAndOneCrateOnce()
     {
         var p = Search(new List<(string, float)>(), trophies: 100);

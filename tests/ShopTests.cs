@@ -122,6 +122,7 @@ public class ShopTests
         Assert.Contains("crown_Txt: 10/10", p.Do("wait 1", "show"));
         var o = p.Do("click CrownChest_Btn", "wait 3", "show");
         Assert.Equal("0", Me.Data["CrownPoints"]);
+        Assert.Equal(0, Stats.CrownPoints);
         Assert.True(Me.Data.ContainsKey("LastCrownCrateEarnedTime"));
         Assert.Equal(1150, Me.Currency["EC"]);
         Assert.Equal(3, Uses - before);

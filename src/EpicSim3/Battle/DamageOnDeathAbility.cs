@@ -6,7 +6,7 @@ namespace EpicSim3.Battle
     /// <summary>
     /// Damages everything that is in the radius when the unit dies.
     /// </summary>
-    public class DamageOnDeathAbility : IAbility
+    public class DamageOnDeathAbility : IAbility, IMessageReceiver<Unit>
     {
         public Unit Caster { private get; set; }
 
@@ -45,6 +45,16 @@ namespace EpicSim3.Battle
 
         public bool Cast(Unit target)
         {
+            this.AddObserver<Unit>(Events.UnitDeath);
+            return true;
+        }
+
+        public void onMessageReceived(int messageType, Unit payload)
+        {
+            if (messageType != (int) Events.UnitDeath || payload != Caster)
+                return;
+
+            this.RemoveObserver<Unit>(Events.UnitDeath);
             int size = Physics.OverlapSphereNonAlloc(Caster.transform.position, _range, colliders);
 
             for (int i = 0; i < size; i++)
@@ -61,8 +71,6 @@ namespace EpicSim3.Battle
 
                 this.Post(Events.UnitAbilityAttack, new AbilityAttackData {Attacker = Caster, Defender = unit, Damage = _damage});
             }
-
-            return true;
         }
     }
 }

@@ -94,6 +94,11 @@ namespace EpicSim3.Battle
             this.AddObserver<StatsBuffData>(this, Events.BuffStats, Events.RevertStats);
         }
 
+        void OnDestroy()
+        {
+            this.RemoveObserver<StatsBuffData>(this, Events.BuffStats, Events.RevertStats);
+        }
+
         public void Init()
         {
             Damage = _unit.Data.Damage;
