@@ -48,7 +48,7 @@ public static partial class Scenes
         var g = Root(name, typeof(Camera), typeof(CameraRaycast), typeof(CameraHandler));
         g.tag = "MainCamera";
         g.transform.position = pos; g.transform.eulerAngles = new Vector3(90, yaw, 0);
-        var c = g.GetComponent<Camera>(); c.orthographicSize = 20;
+        var c = g.GetComponent<Camera>(); c.orthographic = true; c.orthographicSize = 20;
         var h = g.GetComponent<CameraHandler>(); h.ZoomBounds = new[] { 10f, 85f }; h.BoundsX = new[] { -10f, 10f }; h.BoundsZ = new[] { -18f, 18f };
         return g;
     }
@@ -66,8 +66,7 @@ public static partial class Scenes
         am.SingleArmy = am.GetComponent<ArmySpawner>();
         for (int i = 0; i < Arenas; i++) am.AllArenas.Add(BuildArena(i));
         Parts.ArenaDecor(am);
-        am.AllArenas.ForEach(a => a.gameObject.SetActive(false));
-        am.AllArenas[0].gameObject.SetActive(true);
+        foreach (var a in am.AllArenas.Skip(1)) roots.Remove(a.gameObject);
 
         var timer = Root("Timer", typeof(PhotonView), typeof(Timer)).GetComponent<Timer>();
         var sm = Root("SpawnManager", typeof(SpawnManager)).GetComponent<SpawnManager>();
@@ -86,8 +85,9 @@ public static partial class Scenes
 
         var spawner = am.SingleArmy;
         Set(spawner, "troopSpawnPoint", am.AllArenas[0].Player2Spawners[0]);
-        Set(spawner, "TutorialXml", Resources.Load<TextAsset>("Armies/Tutorial"));
-        Set(spawner, "armyXmls", Resources.LoadAll<TextAsset>("Armies").Where(t => t.name != "Tutorial").ToArray());
+        // The tutorial army is a direct reference, kept out of Resources where Awake reads every layout.
+        Set(spawner, "TutorialXml", new TextAsset(System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "Armies", "Tutorial.xml"))));
+        Set(spawner, "armyXmls", Resources.LoadAll<TextAsset>("Armies"));
         Tutorial();
         foreach (var c in Known.ToList()) { ShareGuis(c); Fill(c); }
         Trees.Bind(Known_<AiManager>().GetComponent<NodeCanvas.Framework.GlobalBlackboard>());

@@ -238,7 +238,9 @@ public class BattleTests
         Assert.Equal(6 / 11f, g.barShieldProgressEnemy.fillAmount, 3);
         Assert.Equal(ui.gotShieldColor, g.redShieldLeft.color);
         Assert.Equal(ui.noGotShieldColor, g.redShieldCenter.color);
-        for (int i = 0; i < 30 && !sk.gameObject.activeSelf; i++) p.Do("wait 0.5");
+        // The necromancer's next cast, made here: the AI army may be gone before its cooldown ends.
+        new SummonAbility { Caster = necro, ExtraData = "1|51" }.Cast(necro);
+        p.Do("wait 0.2");
         Assert.Single(Active<Minion>("Skeleton"), sk);
         Assert.False(p.Failed, p.Log);
     }

@@ -24,6 +24,7 @@ public class BootTests
         foreach (var line in new[] { "level_Txt: 1", "exp_Txt: 0/100", "coins_Txt: " + me.Currency["EC"], "gems_Txt: " + me.Currency["EG"], "trophies_Txt: 0" })
             Assert.Contains(line + "\n", s);
         Assert.DoesNotContain("LoadingText", s);
+        Assert.Single(Object.FindObjectsOfType<ArenaOptions>());
         Assert.Equal(8, me.Inventory.Count);
         Assert.Equal(Saved(me), DeckOnPage());
         Assert.All(Object.FindObjectOfType<Deck_Manager>().CardsBeingUsed, c => Assert.True(c.card_GO.activeInHierarchy && c.card_GO.transform.parent.name == "beingUsed_Rect"));

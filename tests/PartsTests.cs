@@ -43,6 +43,10 @@ public class PartsTests
         Assert.True(b.interactable);
 
         var cam = GameObject.Find("CameraPlayer1").GetComponent<Camera>();
+        Vector3 Lands() { var r = cam.ScreenPointToRay(new Vector3(1800, 900)); return r.origin - r.direction * (r.origin.y / r.direction.y); }
+        var before = Lands();
+        p.Do("scroll -10");
+        Assert.True((Lands() - before).magnitude > 1, "zooming out moves where a tap lands");
         p.Do("scroll 100");
         Assert.Equal(10f, cam.orthographicSize);
         p.Do("drag 0 500 7680 500");
