@@ -152,7 +152,7 @@ public static partial class Scenes
         BuildUnlock(ui, canvas);
         BuildReward(ui, canvas);
         Group(canvas, ui.loading_Gui, "loading_Gui");
-        BuildAccount(canvas);
+        BuildAccount(ui, canvas);
         foreach (var g in new object[] { ui.arenas_Gui, ui.cardInfo_Gui, ui.settings_Gui, ui.unlockChest_Gui, ui.rewardChest_Gui })
             ((GameObject)g.GetType().GetField("thisPanel").GetValue(g)).SetActive(false);
         ui.leaderboard_Gui.thisCanvas.enabled = false; ui.leaderboard_Gui.thisGraphicRaycaster.enabled = false;
@@ -295,13 +295,26 @@ public static partial class Scenes
         close.onClick.AddPersistentListener(ui, "ResetRewards"); close.onClick.AddPersistentListener(r.thisPanel, "SetActive", false);
     }
 
-    static void BuildAccount(Transform canvas)
+    // The register and link windows, closed until their buttons (shown by the profile answer) open them.
+    static void BuildAccount(Ui_Manager ui, Transform canvas)
     {
         var reg = Ui("RegisterWindow", canvas).transform;
         var e = Field("Register_Email", reg); var pw = Field("Register_Password", reg); var un = Field("Register_Username", reg);
         Sender(Btn("Register_Btn", reg, "Register"), "AddUsernamePassword", e, pw, un);
         var link = Ui("LinkWindow", canvas).transform;
         Sender(Btn("Link_Btn", link, "Link"), "LinkToDevice", Field("Link_Email", link), Field("Link_Password", link));
+        ui.Windows = new List<GameObject> { reg.gameObject, link.gameObject, null, null, null, null, ui.battle_Gui.searchingUI_Tr.gameObject };
+        ui.Windows.ForEach(w => w?.SetActive(false));
+        var calls = Known_<PlayfabCalls>();
+        calls.RegisterButton = Opener("OpenRegister_Btn", canvas, "Register", 0);
+        calls.LinkAccountButton = Opener("OpenLink_Btn", canvas, "Link account", 1);
+    }
+
+    static GameObject Opener(string name, Transform canvas, string label, int window)
+    {
+        var s = Sender(Btn(name, canvas, label), "EnableWindow");
+        s.DefaultValues.values.Integers.Add(window);
+        return s.gameObject;
     }
 
     static void BuildDeckManager(Deck_Manager dm)

@@ -256,6 +256,8 @@ public class InventoryManager : MonoBehaviour {
                     // Ammount is the remaining uses minus one, so 5 uses gives 4. Value throws if
                     // the item has no use count.
                     PlayerInfos.Instance.MyCards.AllCards[cardIndex].Ammount = result.Inventory[a].RemainingUses.Value - 1;
+                    // The starting level stands until a stored Level at or above it is read below.
+                    PlayerInfos.Instance.MyCards.AllCards[cardIndex].Level = startingLevel;
 
                     if (result.Inventory[a].CustomData != null)
                     {

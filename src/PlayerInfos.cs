@@ -491,6 +491,7 @@ public partial class PlayerInfos : MonoBehaviour {
 			}
 			if(sendValues.Strings.Count > 0) {
 				PlayfabManager.Instance.AddCall("GetItem", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, uniqueCall: false, Waiting: false);
+				PlayfabManager.Instance.AddCall("GetUserInventory", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, new MessageValues(), uniqueCall: true, Waiting: false);
 
 				Debug.Log("Get starting troops");
 

@@ -103,13 +103,14 @@ public class PlayerInfosCalls : MonoBehaviour
         sendValues.Integers.Add(70);
         PlayfabManager.Instance.AddCall("SetLoadingSlider", My_General.PlayfabEnums.PlayfabCallTypes.LoadingMessage, sendValues, false, true);
 
-        sendValues = new My_General.MessageValues();
-        PlayfabManager.Instance.AddCall("GetUserData", My_General.PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, true);
-
-
         //get catalogs TitleData//droptable
         sendValues = new My_General.MessageValues();
         PlayfabManager.Instance.AddCall("GetTitleData", My_General.PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues);
+
+        // The user data comes after the title data: its decks are checked against the deck slots
+        // that the title data holds.
+        sendValues = new My_General.MessageValues();
+        PlayfabManager.Instance.AddCall("GetUserData", My_General.PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendValues, true);
 
 
         //wait

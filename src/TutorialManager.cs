@@ -49,6 +49,8 @@ public class TutorialManager : MonoBehaviour
             //트리거된 콜에 스트링 값이 있을시 해당 스트링에 기반한 콜 값을 보내어 콜한다
             CallUpdateDisplayName(RetListsValues(values.values.Strings, 0));
         }
+        if (values.ID == "UpdateNicknameError")
+            ErrorNicknameText.text = RetListsValues(values.values.Strings, 0);
     }
 
     public void CallUpdateDisplayName(string newName)

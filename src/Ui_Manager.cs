@@ -53,6 +53,9 @@ public class Ui_Manager : MonoBehaviour
 
     public Color gotShieldColor;
     public Color noGotShieldColor;
+
+    // By the id that "EnableWindow" and "DisableWindow" carry: 0 register, 1 link, 6 search.
+    public List<GameObject> Windows = new List<GameObject>();
     
     class Test
     {
@@ -93,6 +96,7 @@ public class Ui_Manager : MonoBehaviour
     {
         My_Network.NetworkManager.OnLobbyJoined += LobbyJoined;
         My_Network.NetworkManager.OnRoomLeft += RoomLeft;
+        MainCallManager.OnCallMethod += Call;
 
     }
     /// <summary>
@@ -103,11 +107,13 @@ public class Ui_Manager : MonoBehaviour
     {
         My_Network.NetworkManager.OnLobbyJoined -= LobbyJoined;
         My_Network.NetworkManager.OnRoomLeft -= RoomLeft;
+        MainCallManager.OnCallMethod -= Call;
     }
     void OnDestroy()
     {
         My_Network.NetworkManager.OnLobbyJoined -= LobbyJoined;
         My_Network.NetworkManager.OnRoomLeft -= RoomLeft;
+        MainCallManager.OnCallMethod -= Call;
     }
 
     void LobbyJoined()
@@ -212,6 +218,12 @@ public class Ui_Manager : MonoBehaviour
 
     void Call(CallValues values)
     {
+        if (values.ID == "EnableWindow" || values.ID == "DisableWindow")
+        {
+            int id = values.values.Integers[0];
+            if (id < Windows.Count && Windows[id] != null)
+                Windows[id].SetActive(values.ID == "EnableWindow");
+        }
     }
 
     public void SetMainCanvas(bool state)

@@ -23,7 +23,7 @@ public class AccountTests : IDisposable
     static Play Registered()
     {
         var p = new Play();
-        p.Do("wait 3", "type Register_Email hero@mail.io", "type Register_Password secret1", "type Register_Username Hero1", "click Register_Btn", "wait 1");
+        p.Do("wait 3", "click OpenRegister_Btn", "type Register_Email hero@mail.io", "type Register_Password secret1", "type Register_Username Hero1", "click Register_Btn", "wait 1");
         return p;
     }
 
@@ -34,7 +34,7 @@ public class AccountTests : IDisposable
         Assert.False(p.Failed, p.Log);
         Assert.Equal(("Hero1", "secret1", "hero@mail.io", "hero@mail.io"), (Me.Username, Me.Password, Me.Email, Me.ContactEmail));
         Assert.Equal(new[] { "Hero1", "secret1", "hero@mail.io" }, new[] { "username", "password", "email" }.Select(SPrefs.GetString));
-        Assert.Contains("DisableWindow 0", sent);
+        Assert.Null(Shell.Find("Register_Email"));
     }
 
     [Fact]
@@ -64,10 +64,11 @@ public class AccountTests : IDisposable
         p.Do("wait 3");
         var fresh = Me;
         Assert.NotSame(mine, fresh);
-        p.Do("type Link_Email hero@mail.io", "type Link_Password secret1", "click Link_Btn", "wait 3");
+        Assert.Null(Shell.Find("Link_Email"));
+        p.Do("click OpenLink_Btn", "type Link_Email hero@mail.io", "type Link_Password secret1", "click Link_Btn", "wait 3");
         Assert.False(p.Failed, p.Log);
         Assert.Equal((SystemInfo.deviceUniqueIdentifier, (string)null), (mine.CustomId, fresh.CustomId));
-        Assert.Contains("DisableWindow 1", sent);
+        Assert.Null(Shell.Find("Link_Email"));
         SceneManager.LoadScene(0);
         p.Do("wait 3");
         Assert.Same(mine, Me);
@@ -78,10 +79,10 @@ public class AccountTests : IDisposable
     public void NicknameIsSetFromItsWindow()
     {
         var p = new Play();
-        p.Do("wait 3", "type Nickname_Input Pyra", "click Nickname_Btn", "wait 1");
-        Assert.Contains("UpdateNicknameError Name not available", sent);
+        var s = p.Do("wait 3", "type Nickname_Input Pyra", "click Nickname_Btn", "wait 1", "show");
+        Assert.Contains("ErrorNicknameText: Name not available\n", s);
         Assert.Null(Me.DisplayName);
-        var s = p.Do("type Nickname_Input Rook", "click Nickname_Btn", "wait 1", "show");
+        s = p.Do("type Nickname_Input Rook", "click Nickname_Btn", "wait 1", "show");
         Assert.Equal("Rook", Me.DisplayName);
         Assert.Contains("nickname_Txt: Rook\n", s);
         Assert.DoesNotContain("Nickname_Btn", s);

@@ -77,14 +77,19 @@ public class BattleTests
     public void UnitsChooseApproachAndStrikeMeleeAndByProjectile()
     {
         var p = Placing();
-        p.Do("wait 2", "click CardSlot0", MatchTests.Tap(new Vector3(-3, 0, -9)), "wait 3", "click CardSlot1", MatchTests.Tap(new Vector3(3, 0, -9)), "wait 25");
+        p.Do("wait 2", "click CardSlot0", MatchTests.Tap(new Vector3(-3, 0, -9)), "wait 3", "click CardSlot1", MatchTests.Tap(new Vector3(3, 0, -9)));
         var mine = SpawnManager.Instance.SoldiersSpawned.Select(g => g.GetComponent<Unit>()).ToList();
-        var foes = SpawnManager.Instance.SoldiersSpawnedEnemy.Where(g => g).Select(g => g.GetComponent<Unit>()).Distinct().ToList();
         Assert.Equal(2, mine.Count);
-        bool shot = false;
-        for (int i = 0; i < 40 && !shot; i++) { p.Do("wait 0.25"); shot = Object.FindObjectsOfType<TravelingProjectile>().Length > 0; }
+        bool shot = false; var targets = new HashSet<Unit>();
+        for (int i = 0; i < 160 && !(shot && targets.Count > 0); i++)
+        {
+            p.Do("wait 0.25"); shot |= Object.FindObjectsOfType<TravelingProjectile>().Length > 0;
+            targets.UnionWith(mine.Where(u => u && u.Target).Select(u => u.Target));
+        }
+        var foes = SpawnManager.Instance.SoldiersSpawnedEnemy.Where(g => g).Select(g => g.GetComponent<Unit>()).Distinct().ToList();
         Assert.True(shot);
-        Assert.All(mine.Where(u => u), u => Assert.Contains(u.Target, foes));
+        Assert.NotEmpty(targets);
+        Assert.All(targets, t => Assert.Equal(Alliances.Player2, t.Data.Alliance));
         p.Do("wait 8");
         Assert.True(foes.Any(u => !u || u.Health < u.Data.Health) && mine.Any(u => !u || u.Health < u.Data.Health));
         Assert.False(p.Failed, p.Log);

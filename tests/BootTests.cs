@@ -25,6 +25,8 @@ public class BootTests
             Assert.Contains(line + "\n", s);
         Assert.DoesNotContain("LoadingText", s);
         Assert.Single(Object.FindObjectsOfType<ArenaOptions>());
+        Assert.Contains("cardsFound_Txt: Found 8/10\n", s);
+        Assert.Equal(3, PlayerInfos.Instance.MyCards.AllCards.Single(c => c.Card.TheName == "Golem").Level);
         Assert.Equal(8, me.Inventory.Count);
         Assert.Equal(Saved(me), DeckOnPage());
         Assert.All(Object.FindObjectOfType<Deck_Manager>().CardsBeingUsed, c => Assert.True(c.card_GO.activeInHierarchy && c.card_GO.transform.parent.name == "beingUsed_Rect"));

@@ -29,6 +29,7 @@ public class MatchTests
         var p = Search(calls);
         Assert.True(PhotonNetwork.inRoom && PhotonNetwork.isMasterClient && ArenaManager.Instance.isAiArmy);
         Assert.False(PhotonNetwork.room.IsOpen || PhotonNetwork.room.IsVisible);
+        Assert.Null(Shell.Find("Cancel_Btn"));
         p.Do("wait 2", "click CardSlot1", Tap(new Vector3(0, 0, -9)), "wait 100");
         var phases = calls.Select(c => c.id).Where(i => new[] { "Player1Joined", "StartBattlePrepare", "Ready", "Won", "Lost", "Tie", "BattleFinished" }.Contains(i)).ToList();
         Assert.Equal(new[] { "Player1Joined", "StartBattlePrepare", "Ready" }, phases.Take(3));

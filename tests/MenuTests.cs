@@ -44,6 +44,10 @@ public class MenuTests
         Assert.Contains("averageElixirCost_Txt: Average Energy Cost: 4", p.Do("show"));
         p.Do("wait 5.5");
         Assert.Equal("9,2,3,4,10,8", Me.Data["Deck 1"]);
+        UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+        p.Do("wait 4");
+        Assert.Equal(after, Names(Dm.CardsBeingUsed));
+        Assert.Equal("9,2,3,4,10,8", Me.Data["Deck 1"]);
         Assert.False(p.Failed, p.Log);
     }
 
