@@ -12,11 +12,16 @@ public static class Program
 {
     public static void Main(string[] args)
     {
+        // What the device and the service keep between two starts: GAME_DATA, else a folder in the user's local data.
+        var data = Environment.GetEnvironmentVariable("GAME_DATA");
+        if (string.IsNullOrEmpty(data)) data = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "card-battle");
+        Directory.CreateDirectory(data);
         var shell = new Shell(Console.Out);
-        Shell.Boot();
+        Shell.Boot(() => { PlayerPrefs.Keep(System.IO.Path.Combine(data, "prefs.json")); PlayFab.StandIn.Keep(System.IO.Path.Combine(data, "playfab.json")); });
         string line;
         while ((line = Console.ReadLine()) != null && line.Trim() != "quit") shell.Run(line);
         shell.Run("quit");
+        PlayFab.StandIn.Save();
     }
 }
 
@@ -83,6 +88,8 @@ public class Shell
             case "wait": Engine.Run(F(a[1])); break;
             case "show": Show(); break;
             case "quit": Application.Quit(); break;
+            case "offline": PlayFab.StandIn.Reachable = false; break;
+            case "online": PlayFab.StandIn.Reachable = true; break;
             default: o.WriteLine("unknown command: " + a[0]); break;
         }
     }

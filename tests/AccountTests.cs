@@ -106,6 +106,20 @@ public class AccountTests : IDisposable
     }
 
     [Fact]
+    public void ALostConnectionInTheMenuOffersReconnectAndLogsInAgain()
+    {
+        var p = new Play();
+        p.Do("wait 3"); logins.Clear();
+        var s = p.Do("offline", "wait 1", "show");
+        Assert.Contains("LoadingText: NO INTERNET ACCESS\n", s);
+        s = p.Do("online", "click Reconnect_Btn", "wait 3", "show");
+        Assert.Single(logins);
+        Assert.DoesNotContain("LoadingText", s);
+        Assert.Contains("coins_Txt: 1000\n", s);
+        Assert.False(p.Failed, p.Log);
+    }
+
+    [Fact]
     public void WrongPasswordIsRefused()
     {
         var p = Registered();

@@ -30,7 +30,8 @@ namespace PlayFab
 
     public static class PlayFabClientAPI
     {
-        public static bool IsClientLoggedIn() => StandIn.Session != null;
+        // A device that has lost its connection (StandIn.Reachable off) holds no usable session.
+        public static bool IsClientLoggedIn() => StandIn.Session != null && StandIn.Reachable;
         static void Run<TQ, TR>(string name, TQ q, Action<TR> ok, Action<PlayFabError> err, object cd, Func<TQ, TR> f, bool login = false)
             where TQ : PlayFabRequestCommon where TR : PlayFabResultCommon => StandIn.Run("/Client/" + name, q, ok, err, cd, f, login);
 

@@ -1,4 +1,5 @@
-// Stand-in for the PlayFab service itself: one in-memory title (accounts, data, catalogs, drop tables) loaded from title.json.
+// Stand-in for the PlayFab service itself: one title (accounts, data, catalogs, drop tables) loaded from title.json,
+// its accounts kept in a file between starts when host/ names one.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -49,9 +50,28 @@ namespace PlayFab
 
         static StandIn() { Reset(); }
 
+        // What the service keeps between two starts: its accounts and id counters, in the file that Keep names
+        // (read at once when it exists, written by Save); without it the title's seeded players stand.
+        class Kept { public List<Player> Players; public int NextPlayer, NextItem; }
+        static string keptFile;
+        static readonly JsonSerializerOptions KeptOpt = new JsonSerializerOptions { IncludeFields = true };
+
+        public static void Keep(string path)
+        {
+            keptFile = path;
+            if (!File.Exists(path)) return;
+            var k = JsonSerializer.Deserialize<Kept>(File.ReadAllText(path), KeptOpt);
+            players = k.Players; nextPlayer = k.NextPlayer; nextItem = k.NextItem;
+        }
+
+        public static void Save()
+        {
+            if (keptFile != null) File.WriteAllText(keptFile, JsonSerializer.Serialize(new Kept { Players = players, NextPlayer = nextPlayer, NextItem = nextItem }, KeptOpt));
+        }
+
         public static void Reset()
         {
-            Reachable = true; LastPlayFabId = null; Session = null; ClockOffset = TimeSpan.Zero;
+            Reachable = true; LastPlayFabId = null; Session = null; ClockOffset = TimeSpan.Zero; keptFile = null;
             rng = new Random(1); nextPlayer = 0; nextItem = 0;
             players = new List<Player>();
             var opt = new JsonSerializerOptions { IncludeFields = true, Converters = { new JsonStringEnumConverter() } };
@@ -115,6 +135,7 @@ namespace PlayFab
                     return;
                 }
                 res.Request = q; res.CustomData = customData;
+                if (isLogin) UnityEngine.Debug.Log($"PlayFab {endpoint}: {Session.PlayFabId}" + (Session.Username != null ? " (" + Session.Username + ")" : ""));
                 ok?.Invoke(res);
             });
         }

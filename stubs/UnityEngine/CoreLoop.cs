@@ -49,7 +49,7 @@ namespace UnityEngine
             foreach (var g in World.gos.ToArray()) if (g.tr.m_parent == null) World.DestroyNow(g);
             World.gos.Clear(); World.ticking.Clear(); World.coroutines.Clear(); World.invokes.Clear(); World.pendingDestroy.Clear();
             later.Clear(); FrameCount = 0;
-            Time.Clear(); PlayerPrefs.DeleteAll(); Input.Clear(); Random.Clear();
+            Time.Clear(); PlayerPrefs.Clear(); Input.Clear(); Random.Clear();
             SceneManagement.SceneManager.Clear(); Resources.Clear();
         }
     }

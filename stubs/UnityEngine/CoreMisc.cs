@@ -50,7 +50,7 @@ namespace UnityEngine
         public static string dataPath => Dir("Data");
         static string Dir(string n) { var d = Path.Combine(Path.GetTempPath(), "unity-standin", n); Directory.CreateDirectory(d); return d; }
         public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
-        public static void Quit() { World.Broadcast("OnApplicationQuit", null); quitting?.Invoke(); }
+        public static void Quit() { World.Broadcast("OnApplicationQuit", null); quitting?.Invoke(); PlayerPrefs.Save(); }
     }
 
     public static class SystemInfo
@@ -69,7 +69,26 @@ namespace UnityEngine
         public static void SetString(string key, string value) => prefs[key] = value;
         public static bool HasKey(string key) => prefs.ContainsKey(key);
         public static void DeleteAll() => prefs.Clear();
-        public static void Save() { }
+        internal static void Clear() { prefs.Clear(); file = null; }
+
+        // Kept in memory unless Keep names a file: then a start reads it, and Save and the quit write it
+        // as one JSON object of key to value (numbers for SetInt and SetFloat, strings for SetString).
+        static string file;
+        public static void Keep(string path)
+        {
+            file = path; prefs.Clear();
+            if (!File.Exists(path)) return;
+            foreach (var p in System.Text.Json.JsonDocument.Parse(File.ReadAllText(path)).RootElement.EnumerateObject())
+                prefs[p.Name] = p.Value.ValueKind == System.Text.Json.JsonValueKind.String ? p.Value.GetString()
+                    : p.Value.GetRawText().IndexOfAny(new[] { '.', 'e', 'E' }) < 0 ? p.Value.GetInt32() : (object)p.Value.GetSingle();
+        }
+        public static void Save()
+        {
+            if (file == null) return;
+            string Num(float f) { var s = f.ToString("R", System.Globalization.CultureInfo.InvariantCulture); return s.IndexOfAny(new[] { '.', 'E' }) < 0 ? s + ".0" : s; }
+            File.WriteAllText(file, "{" + string.Join(", ", prefs.Select(kv => System.Text.Json.JsonSerializer.Serialize(kv.Key) + ": " +
+                (kv.Value is string s ? System.Text.Json.JsonSerializer.Serialize(s) : kv.Value is float f ? Num(f) : kv.Value.ToString()))) + "}");
+        }
     }
 
     public class TextAsset : Object
