@@ -321,9 +321,9 @@ public class AiSpawnController : Photon.MonoBehaviour {
             gameObject.GetComponent<Unit>().Data.Alliance = Alliances.Player1;
             gameObject.SendMessage("ResetHealthBarUnit", SendMessageOptions.DontRequireReceiver);
             gameObject.BroadcastMessage("SetRightMaterial", SendMessageOptions.DontRequireReceiver);
-            // Non-minion units on client 1 are added to the enemy list a second time, so that list
-            // holds this object twice.
-            if (NetworkCalls.PlayerId == 1)
+            // Non-minion units on client 1 are already in the enemy list from above, so they are
+            // not added a second time.
+            if (NetworkCalls.PlayerId == 1 && !SpawnManager.Instance.SoldiersSpawnedEnemy.Contains(gameObject))
             {
                 SpawnManager.Instance.SoldiersSpawnedEnemy.Add(gameObject);
             }
@@ -363,7 +363,7 @@ public class AiSpawnController : Photon.MonoBehaviour {
 			gameObject.GetComponent<Unit>().Data.Alliance = Alliances.Player2;
 			gameObject.SendMessage("ResetHealthBarUnit", SendMessageOptions.DontRequireReceiver);
             gameObject.BroadcastMessage("SetRightMaterial", SendMessageOptions.DontRequireReceiver);
-            if (NetworkCalls.PlayerId == 0)
+            if (NetworkCalls.PlayerId == 0 && !SpawnManager.Instance.SoldiersSpawnedEnemy.Contains(gameObject))
             {
                 SpawnManager.Instance.SoldiersSpawnedEnemy.Add(gameObject);
             }

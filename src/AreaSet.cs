@@ -29,6 +29,11 @@ public class AreaSet : MonoBehaviour
 
     void OnEnable()
     {
+        NetworkManager.OnRoomLeft += LeftRoom;
+    }
+
+    void OnDestroy()
+    {
         NetworkManager.OnRoomLeft -= LeftRoom;
     }
 

@@ -127,7 +127,7 @@ public class CameraRaycast : MonoBehaviour
             {
                 if (Timer.battleStarted)
                 {
-                    Debug.Log("Battle Hasn't Started");
+                    Debug.Log("Battle Has Started");
                     return;
                 }
 

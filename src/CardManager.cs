@@ -23,8 +23,9 @@ public class CardManager : MonoBehaviour
 
     void OnEnable()
     {
-        // Subscribed on enable but only removed on destroy, so each disable/enable cycle adds
-        // another JoinRoom handler.
+        // Removed before it is added, so a disable/enable cycle keeps one JoinRoom handler; it is
+        // dropped on destroy.
+        My_Network.NetworkManager.OnRoomJoined -= JoinRoom;
         My_Network.NetworkManager.OnRoomJoined += JoinRoom;
 
         DeckUI = Ui_Manager.Instance.inGameDeck_Gui;

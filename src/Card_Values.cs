@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
+using System.Globalization;
 
 
 /// <summary>
@@ -490,11 +491,11 @@ public class Card_Values
     {
         // Every stat is parsed with float.Parse, so a missing or non-numeric entry throws before
         // any field is assigned.
-        float tempDamge = float.Parse(PlayerInfos.Instance.MyCards.RetCard (cardID).Card.DataValue ("Damage", string.Empty));
-        float tempHealth = float.Parse(PlayerInfos.Instance.MyCards.RetCard (cardID).Card.DataValue ("Health", string.Empty));
-        float tempHitSpeed = float.Parse(PlayerInfos.Instance.MyCards.RetCard (cardID).Card.DataValue ("Delay", string.Empty));
-        float tempSpeed = float.Parse(PlayerInfos.Instance.MyCards.RetCard (cardID).Card.DataValue ("Speed", string.Empty));
-        float tempRange = float.Parse(PlayerInfos.Instance.MyCards.RetCard (cardID).Card.DataValue ("Range", string.Empty));
+        float tempDamge = float.Parse(PlayerInfos.Instance.MyCards.RetCard (cardID).Card.DataValue ("Damage", string.Empty), CultureInfo.InvariantCulture);
+        float tempHealth = float.Parse(PlayerInfos.Instance.MyCards.RetCard (cardID).Card.DataValue ("Health", string.Empty), CultureInfo.InvariantCulture);
+        float tempHitSpeed = float.Parse(PlayerInfos.Instance.MyCards.RetCard (cardID).Card.DataValue ("Delay", string.Empty), CultureInfo.InvariantCulture);
+        float tempSpeed = float.Parse(PlayerInfos.Instance.MyCards.RetCard (cardID).Card.DataValue ("Speed", string.Empty), CultureInfo.InvariantCulture);
+        float tempRange = float.Parse(PlayerInfos.Instance.MyCards.RetCard (cardID).Card.DataValue ("Range", string.Empty), CultureInfo.InvariantCulture);
         // Set the values
         float tempDamagePerSecond = tempDamge/tempHitSpeed;
         damage = tempDamge;

@@ -2,6 +2,7 @@ using EpicSim3.Battle;
 using My_General;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 [CreateAssetMenu(fileName = "Cards", menuName = "EpicBattleSim/Cards", order = 1)]
@@ -117,7 +118,8 @@ public class Card
         int cardPlace = CardInfos.FindIndex((Data theCard) => { return theCard.DataName == dataName; });
         if (cardPlace != -1)
         {
-            float.TryParse(CardInfos[cardPlace].DataValue, out tempNum);
+            if (!float.TryParse(CardInfos[cardPlace].DataValue, NumberStyles.Float, CultureInfo.InvariantCulture, out tempNum))
+                tempNum = defaultValue;
         }
         return tempNum;
     }

@@ -227,6 +227,7 @@ public class ConnectionManager : MonoBehaviour
                 if (RoomName != string.Empty)
                 {
                     StartCoroutine("ReJoinRoomEnum", RoomName);
+                    GamePaused = false;
                 }
                 else
                 {

@@ -207,12 +207,13 @@ public class CrateScript : MonoBehaviour
 		{
 			AcceptUnlock();
 		}
-		// CancelUnlock clears SendToOpen and SendToUnlock but not SendToOpenGem, so a gem request
-		// stays pending on this slot after a cancel and a later AcceptOpenGem still reaches it.
+		// CancelUnlock clears every pending request, so a later confirm reaches only the slot
+		// that raised the panel again.
 		if (values.ID == "CancelUnlock")
 		{
 			SendToOpen = false;
 			SendToUnlock = false;
+			SendToOpenGem = false;
 		}
 	}
 

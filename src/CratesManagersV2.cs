@@ -14,6 +14,7 @@ public class CratesManagersV2:MonoBehaviour{
 	}
 	void OnEnable()
 	{
+		My_Playfab.PlayfabSuccessHandler.OnUnlockContainer -= UnlockContainer;
 		My_Playfab.PlayfabSuccessHandler.OnUnlockContainer += UnlockContainer;
 	}
 	void OnDestroy()

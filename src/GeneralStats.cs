@@ -2,6 +2,7 @@ using My_General;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using System.Globalization;
 
 [CreateAssetMenu(fileName = "GeneralStats", menuName = "EpicBattleSim/GeneralStats", order = 1)]
 public class GeneralStats : ScriptableObject
@@ -37,7 +38,7 @@ public class GeneralStats : ScriptableObject
         if (place != -1)
         {
             float final = defaultValue;
-            if (float.TryParse(Stats[place].Value, out final))
+            if (float.TryParse(Stats[place].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out final))
                 return final;
         }
         return defaultValue;

@@ -4,6 +4,8 @@ using System.Linq;
 
 public static class IEnumerableExtensions
 {
+    static readonly System.Random random = new System.Random();
+
     /// <summary>
     /// Picks an item with chance in proportion to its weight; for weights 1 and 3, the second item
     /// is picked about 75% of the time.
@@ -13,7 +15,7 @@ public static class IEnumerableExtensions
         // The sequence is enumerated twice, so it must yield the same items both times.
         float totalWeight = sequence.Sum(weightSelector);
         // The weight we are after...
-        float itemWeightIndex = (float) new System.Random().NextDouble() * totalWeight;
+        float itemWeightIndex = (float) random.NextDouble() * totalWeight;
         float currentWeightIndex = 0;
 
         foreach(var item in from weightedItem in sequence select new { Value = weightedItem, Weight = weightSelector(weightedItem) })

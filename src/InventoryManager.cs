@@ -17,6 +17,8 @@ public class InventoryManager : MonoBehaviour {
     
     void OnEnable()
     {
+        PlayfabSuccessHandler.OnPlayfabGetUserInventory -= GotInventory;
+        PlayfabSuccessHandler.OnPlayfabGetItem -= GotItem;
         PlayfabSuccessHandler.OnPlayfabGetUserInventory += GotInventory;
         PlayfabSuccessHandler.OnPlayfabGetItem += GotItem;
     }

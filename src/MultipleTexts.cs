@@ -9,10 +9,10 @@ public class MultipleTexts : MonoBehaviour {
     int curTextId;
 	
     /// <summary>
-    /// Restarts at index 0 on every enable. The delay is read only here.
+    /// Restarts at index 0 on every enable: GoToNext steps to it first. The delay is read only here.
     /// </summary>
     void OnEnable(){
-        curTextId = 0;
+        curTextId = -1;
         InvokeRepeating("GoToNext", 0, delay);
     }
     void OnDisable(){

@@ -222,7 +222,7 @@ public class NetworkCalls : Photon.MonoBehaviour
                     if (Mathf.Abs(
                             PlayerInfos.Instance.MyStats.TrophyPoints -
                             int.Parse(AvailableRooms[I].CustomProperties["Arena_Trophy"].ToString())) < DifTrophy &&
-                        AvailableRooms[I].PlayerCount <= AvailableRooms[I].MaxPlayers &&
+                        AvailableRooms[I].PlayerCount < AvailableRooms[I].MaxPlayers &&
                         AvailableRooms[I].CustomProperties["IsOpen"].ToString() == "1")
                     {
                         RoomName = AvailableRooms[I].Name;

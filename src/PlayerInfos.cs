@@ -477,6 +477,9 @@ public partial class PlayerInfos : MonoBehaviour {
 		yield return new WaitUntil(() => AllCards.AllCards.Count > 0);
 
 		foreach(KeyValuePair<string, PlayFab.ServerModels.RandomResultTableListing> table in result.Tables) {
+			if(table.Value.TableId != "Starting Troops") {
+				continue;
+			}
 			MessageValues sendValues = new MessageValues();
 			for(int i = 0; i < table.Value.Nodes.Count; i++) {
 				sendValues.Strings.Add(table.Value.Nodes[i].ResultItem);

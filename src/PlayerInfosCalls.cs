@@ -13,9 +13,10 @@ public class PlayerInfosCalls : MonoBehaviour
     public static PlayerInfosCalls Instance;
     public void OnEnable()
     {
-        // The last enabled instance becomes the singleton, and the handler is added on every
-        // enable but removed only on destroy, so repeated enables add Logined more than once.
+        // The last enabled instance becomes the singleton. The handler is removed before it is
+        // added, so repeated enables keep Logined subscribed once; it is dropped on destroy.
         Instance = this;
+        PlayfabSuccessHandler.OnPlayfabLogin -= Logined;
         PlayfabSuccessHandler.OnPlayfabLogin += Logined;
     }
     public void OnDestroy()

@@ -113,20 +113,20 @@ public class PlayerStats : ScriptableObject
 
             string[] allDifferentTroopEarned = differentTroopLimitText.Split(seperaters, StringSplitOptions.RemoveEmptyEntries);
             string[] allRarityLimits = rarityChance.Split(seperaters, StringSplitOptions.RemoveEmptyEntries);
-            int ChestArenaValue = Mathf.Min(AllCrates[MyChestPlace].ArenaId - 1, allDifferentTroopEarned.Length);
-            int ChestArenaValue2 = Mathf.Min(AllCrates[MyChestPlace].ArenaId - 1, allRarityLimits.Length);
+            int ChestArenaValue = Mathf.Min(AllCrates[MyChestPlace].ArenaId - 1, allDifferentTroopEarned.Length - 1);
+            int ChestArenaValue2 = Mathf.Min(AllCrates[MyChestPlace].ArenaId - 1, allRarityLimits.Length - 1);
             seperaters[0] = "-";
 
             GeneralCalls.RandomSeed();
             int TotalAmountEarning = AllCrates[MyChestPlace].TroopAmmountLimit;
-            if (AllCrates[MyChestPlace].TroopAmmountLimit != 0)
+            if (AllCrates[MyChestPlace].TroopAmmountLimit == 0)
             {
                 string troopAmountText = string.Empty;
                 if (troopAmountText == string.Empty)
                     troopAmountText = PlayerInfos.Instance.MyGeneralStats.RetValue("ChestTroopAmmountLimit", string.Empty);
 
                 string[] allTroopEarnedLimitTimes = troopAmountText.Split(seperaters, StringSplitOptions.RemoveEmptyEntries);
-                int chestArenaValue = Mathf.Min(AllCrates[MyChestPlace].ArenaId - 1, allDifferentTroopEarned.Length);
+                int chestArenaValue = Mathf.Min(AllCrates[MyChestPlace].ArenaId - 1, allTroopEarnedLimitTimes.Length - 1);
                 string[] minAndMaxEarnedCardRepetition = allTroopEarnedLimitTimes[chestArenaValue].Split(seperaters, StringSplitOptions.RemoveEmptyEntries);
                 int minValue = 0;
                 int maxValue = 0;
@@ -169,11 +169,7 @@ public class PlayerStats : ScriptableObject
             if (Application.isEditor)
                 Debug.Log("Chest Opening for " + TotalAmountEarning + "total Troops but " + TotalAmountsOfCardsEarned + "different cards and rarity chances " + allRarityLimits[ChestArenaValue2]);
 
-            //Revokes Items. REQUIRED TO FIX DUPING BUG
-            MessageValues values = new MessageValues();
-            values.Strings.Add(crateInstanceId);
-            My_Playfab.PlayfabManager.Instance.AddCall("RevokeItem", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, values, false, true);
-            values = new MessageValues();
+            int Tries = 0;
             do
             {
                 int RandomReward = GeneralCalls.RandomNum(0, AllCrates[MyChestPlace].RewardsIds.Count);
@@ -226,12 +222,18 @@ public class PlayerStats : ScriptableObject
                     Debug.Log("Problem");
                     break;
                 }
-            } while (AllEarnedCardTexts.Count < TotalAmountsOfCardsEarned);
+            } while (AllEarnedCardTexts.Count < TotalAmountsOfCardsEarned && ++Tries < 1000);
             if (AllEarnedCardTexts.Count < TotalAmountsOfCardsEarned)
             {
                 Debug.Log("Problem");
                 return;
             }
+
+            //Revokes Items. REQUIRED TO FIX DUPING BUG
+            MessageValues values = new MessageValues();
+            values.Strings.Add(crateInstanceId);
+            My_Playfab.PlayfabManager.Instance.AddCall("RevokeItem", PlayfabEnums.PlayfabCallTypes.PlayfabCalls, values, false, true);
+            values = new MessageValues();
 
             for (int i = 0; i < TotalAmountEarning; i++)
             {

@@ -61,6 +61,8 @@ public class ReplayManager : MonoBehaviour {
 
     public void AddInstantiateStep(string objPath, Vector3 position, Quaternion rotation, string newName)
     {
+        if (!Recording)
+            return;
         Step NewStep = new Step();
         InstantiateObj newObj = new InstantiateObj();
         newObj.objectPrefabPath = objPath;
@@ -77,6 +79,8 @@ public class ReplayManager : MonoBehaviour {
 
     public void AddSyncPosStep(string objName, Vector3 position)
     {
+        if (!Recording)
+            return;
         Step NewStep = new Step();
         SyncPos NewObj = new SyncPos();
 
@@ -89,6 +93,8 @@ public class ReplayManager : MonoBehaviour {
 
     public void AddSyncRotStep(string objName, Vector3 rotation)
     {
+        if (!Recording)
+            return;
         Step NewStep = new Step();
         SyncRot NewObj = new SyncRot();
 
@@ -101,6 +107,8 @@ public class ReplayManager : MonoBehaviour {
 
     public void AddSyncScaleStep(string objName, Vector3 scale)
     {
+        if (!Recording)
+            return;
         Step NewStep = new Step();
         SyncScale NewObj = new SyncScale();
 

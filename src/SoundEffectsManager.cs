@@ -116,12 +116,13 @@ public class SoundEffectsManager : MonoBehaviour
             }
             if (found == false)
             {
-                // Extra sources join the pool for later calls. They keep the default volume and
-                // are not parented here.
+                // Extra sources join the pool for later calls. They take the clip's volume like the
+                // pooled ones and are not parented here.
                 if (CreateNewEffects)
                 {
                     AudioSource source = new GameObject().AddComponent<AudioSource>();
                     source.playOnAwake = false;
+                    source.volume = SoundFXs[X].SoundClipVolume == 0 ? 1 : SoundFXs[X].SoundClipVolume;
                     source.clip = SoundFXs[X].SoundClip;
                     if (SFXs == true)
                     {

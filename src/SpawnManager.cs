@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.AI;
+using System.Globalization;
 
 public class SpawnManager : MonoBehaviour
 {
@@ -92,7 +93,7 @@ public class SpawnManager : MonoBehaviour
         float baseScale;
         if (PlayerInfos.Instance.MyGeneralStats.RetValue("UseUnityScale", "0") == "0")
         {
-            if (float.TryParse(SelectedCard.Card.DataValue("Scale", string.Empty), out baseScale))
+            if (float.TryParse(SelectedCard.Card.DataValue("Scale", string.Empty), NumberStyles.Float, CultureInfo.InvariantCulture, out baseScale))
             {
                 foreach (var item in Physics.OverlapSphere(gotoPosition, (baseScale / 2f)))
                 {
@@ -139,7 +140,7 @@ public class SpawnManager : MonoBehaviour
             }
             else
             {
-                if (ArenaOptions.Instance.Player1Spawners.Count > 0)
+                if (!gotPath && ArenaOptions.Instance.Player1Spawners.Count > 0)
                 {
                     gotToPosition = GeneralCalls.RandomFromList(ArenaOptions.Instance.Player1Spawners).position;
                     gotPath = true;
@@ -188,18 +189,18 @@ public class SpawnManager : MonoBehaviour
 
         //***Assign Needed Stats***//
         values = new MessageValues();
-        float hp = float.Parse(SelectedCard.Card.DataValue("Health", string.Empty));
-        float damage = float.Parse(SelectedCard.Card.DataValue("Damage", string.Empty));
+        float hp = float.Parse(SelectedCard.Card.DataValue("Health", string.Empty), CultureInfo.InvariantCulture);
+        float damage = float.Parse(SelectedCard.Card.DataValue("Damage", string.Empty), CultureInfo.InvariantCulture);
         damage *= Mathf.Pow(PlayerInfos.Instance.MyGeneralStats.RetValueNum("LevelUpDamageMod", 1.1f), SelectedCard.Level - 1);
         hp *= Mathf.Pow(PlayerInfos.Instance.MyGeneralStats.RetValueNum("LevelUpHealthMod", 1.1f), SelectedCard.Level - 1);
         hp = Mathf.Round(hp);
         damage = Mathf.Round(damage);
 
         values.Floats.Add(hp);
-        values.Floats.Add(float.Parse(SelectedCard.Card.DataValue("Speed", string.Empty)));
-        values.Floats.Add(float.Parse(SelectedCard.Card.DataValue("Range", string.Empty)));
-        values.Floats.Add(float.Parse(SelectedCard.Card.DataValue("Defence", string.Empty)));
-        values.Floats.Add(float.Parse(SelectedCard.Card.DataValue("Delay", string.Empty)));
+        values.Floats.Add(float.Parse(SelectedCard.Card.DataValue("Speed", string.Empty), CultureInfo.InvariantCulture));
+        values.Floats.Add(float.Parse(SelectedCard.Card.DataValue("Range", string.Empty), CultureInfo.InvariantCulture));
+        values.Floats.Add(float.Parse(SelectedCard.Card.DataValue("Defence", string.Empty), CultureInfo.InvariantCulture));
+        values.Floats.Add(float.Parse(SelectedCard.Card.DataValue("Delay", string.Empty), CultureInfo.InvariantCulture));
         values.Floats.Add(damage);
         values.Strings.Add(SelectedCard.Card.DataValue("DeathParticle", string.Empty));
         values.Strings.Add(SelectedCard.Card.DataValue("AbilityId", string.Empty));
@@ -208,19 +209,19 @@ public class SpawnManager : MonoBehaviour
             values.Booleans.Add(true);
         else
             values.Booleans.Add(false);
-        values.Floats.Add(float.Parse(SelectedCard.Card.DataValue("AoeRange", "1")));
-        values.Floats.Add(float.Parse(SelectedCard.Card.DataValue("DeathParticleScale", "1")));
+        values.Floats.Add(float.Parse(SelectedCard.Card.DataValue("AoeRange", "1"), CultureInfo.InvariantCulture));
+        values.Floats.Add(float.Parse(SelectedCard.Card.DataValue("DeathParticleScale", "1"), CultureInfo.InvariantCulture));
         values.Integers.Add(int.Parse(SelectedCard.Card.DataValue("Projectile_Type", "0")));
         values.Integers.Add(int.Parse(SelectedCard.Card.DataValue("Projectile_Details", "0")));
-        values.Floats.Add(float.Parse(SelectedCard.Card.DataValue("Projectile_TravelTime", "0")));
-        values.Floats.Add(float.Parse(SelectedCard.Card.DataValue("Mass", "10")));
+        values.Floats.Add(float.Parse(SelectedCard.Card.DataValue("Projectile_TravelTime", "0"), CultureInfo.InvariantCulture));
+        values.Floats.Add(float.Parse(SelectedCard.Card.DataValue("Mass", "10"), CultureInfo.InvariantCulture));
 
         RPCManager.Instance.AddCall(id, "AssignStats", values, "AllB");
 
         //*** Handle CrowdMover Scale Calculations ***//
         float baseSize;
-        if (float.TryParse(SelectedCard.Card.DataValue("Base Scale", string.Empty), out baseSize)
-            && float.TryParse(SelectedCard.Card.DataValue("Scale", string.Empty), out baseScale))
+        if (float.TryParse(SelectedCard.Card.DataValue("Base Scale", string.Empty), NumberStyles.Float, CultureInfo.InvariantCulture, out baseSize)
+            && float.TryParse(SelectedCard.Card.DataValue("Scale", string.Empty), NumberStyles.Float, CultureInfo.InvariantCulture, out baseScale))
         {
             values = new MessageValues();
             values.Vector3s.Add(gotoPosition);
@@ -255,7 +256,7 @@ public class SpawnManager : MonoBehaviour
         if (PlayerInfos.Instance.MyStats.CrownPoints < PlayerInfos.Instance.MyGeneralStats.RetValueNum("CrownsLimit", 10))
         {
             int newAmount = PlayerInfos.Instance.MyStats.CrownPoints + rewardCrowns;
-            newAmount = Mathf.Min(newAmount, 10);
+            newAmount = Mathf.Min(newAmount, PlayerInfos.Instance.MyGeneralStats.RetValueNum("CrownsLimit", 10));
             MessageValues values = new MessageValues();
             values.Strings.Add("CrownPoints");
             values.Strings.Add(newAmount.ToString());

@@ -371,7 +371,7 @@ public class Timer : Photon.MonoBehaviour
                 {
                     // For example, 75.4 seconds left gives 01:15.
                     float TimerMinutes = Mathf.Floor(curTime / 60);
-                    float TimerSeconds = curTime % 60;
+                    float TimerSeconds = Mathf.Floor(curTime % 60);
                     DeckUI.timeLeft_Txt.text = "Time Left : " + TimerMinutes.ToString("00") + ":" + TimerSeconds.ToString("00");
                     // CanSpawn turns on only while time is left, so the end-of-placement block
                     // below fires once.
@@ -403,7 +403,7 @@ public class Timer : Photon.MonoBehaviour
                 curTime -= 1f * Time.deltaTime;
 
                 float TimerMinutes = Mathf.Floor(curTime / 60);
-                float TimerSeconds = curTime % 60;
+                float TimerSeconds = Mathf.Floor(curTime % 60);
                 GameUI.timeLeft_Txt.text = TimerMinutes.ToString("00") + ":" + TimerSeconds.ToString("00");
 
                 // This keeps firing every frame until the state leaves Battle.
@@ -421,9 +421,9 @@ public class Timer : Photon.MonoBehaviour
     [PunRPC]
     void FinishedTimer()
     {
-        // Treats every player as ready at once; restarting the coroutine keeps repeated calls from
-        // running it twice.
-        PlayersReady = PhotonNetwork.room.PlayerCount;
+        // Counts one more player whose placing time is over; restarting the coroutine keeps
+        // repeated calls from running it twice.
+        PlayersReady++;
         StopCoroutine("FinishedTimerEnum");
         StartCoroutine("FinishedTimerEnum");
     }

@@ -51,16 +51,16 @@ public class ToggleSender : MonoBehaviour
 			for (int i = 0; i < FieldsToSend.Count; i++) {
 				if (FieldsToSend [i] != null) 
 				{
-					// Remove deletes the first equal string, so a default string with the same
-					// text could be removed in place of the added one.
-					DefaultValues.values.Strings.Remove (FieldsToSend[i].text);
+					// The added strings are the last ones, so they are removed from the end, whatever
+					// their text is now.
+					DefaultValues.values.Strings.RemoveAt (DefaultValues.values.Strings.Count - 1);
 				}
 			}
 
 			for (int i = 0; i < TextsToSend.Count; i++) {
 				if (TextsToSend [i] != null) 
 				{
-					DefaultValues.values.Strings.Remove (TextsToSend[i].text);
+					DefaultValues.values.Strings.RemoveAt (DefaultValues.values.Strings.Count - 1);
 				}
 			}
 		}

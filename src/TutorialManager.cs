@@ -171,7 +171,7 @@ public class TutorialManager : MonoBehaviour
 
             // For example, 75.4 seconds shows as "01:15".
             float minutes = Mathf.Floor(Timer.Instance.curTime / 60);
-            float seconds = Timer.Instance.curTime % 60;
+            float seconds = Mathf.Floor(Timer.Instance.curTime % 60);
             Ui_Manager.Instance.inGameDeck_Gui.timeLeft_Txt.text = "Time  Left: " + minutes.ToString("00") + ":" + seconds.ToString("00");
         }
 

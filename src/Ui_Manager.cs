@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using My_General;
 using My_Playfab;
+using System.Globalization;
 
 public class Ui_Manager : MonoBehaviour
 {
@@ -547,8 +548,8 @@ public class Ui_Manager : MonoBehaviour
             averageWertValue += PlayerInfos.Instance.AllCards.RetCard(PlayerInfos.Instance.MyDeck.AllDecks[PlayerInfos.Instance.MyDeck.SelectedDeck].AllCards[i].itemId).DataValueNum("Cost", 0);
         }
         // This is the mean Cost of the selected deck, rounded to one decimal place. For example,
-        // costs 3, 4, 4 and 5 give 4. An empty deck divides by zero and displays NaN.
-        averageWertValue = (float)Math.Round((double)(averageWertValue / PlayerInfos.Instance.MyDeck.AllDecks[PlayerInfos.Instance.MyDeck.SelectedDeck].AllCards.Count), 1);
+        // costs 3, 4, 4 and 5 give 4. An empty deck gives 0.
+        averageWertValue = (float)Math.Round((double)(averageWertValue / Mathf.Max(1, PlayerInfos.Instance.MyDeck.AllDecks[PlayerInfos.Instance.MyDeck.SelectedDeck].AllCards.Count)), 1);
         deck_Gui.averageElixirCost_Txt.text = "Average Energy Cost: " + averageWertValue.ToString();
 
     }
@@ -868,8 +869,8 @@ public class Ui_Manager : MonoBehaviour
             CardInfo temp = PlayerInfos.Instance.MyCards.RetCard(tempSelectedCard.cardID);
 
             // float.Parse throws if the card lacks Damage or Health data.
-            float tempDamage = float.Parse(temp.Card.DataValue("Damage"));
-            float tempHealth = float.Parse(temp.Card.DataValue("Health"));
+            float tempDamage = float.Parse(temp.Card.DataValue("Damage"), CultureInfo.InvariantCulture);
+            float tempHealth = float.Parse(temp.Card.DataValue("Health"), CultureInfo.InvariantCulture);
 
             // Displayed stats grow geometrically by level. Base × mod^(level−1), with mod
             // defaulting to 1.1; for example, a base of 100 at level 3 gives 121.

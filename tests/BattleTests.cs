@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using EpicSim3.Battle;
 using NodeCanvas.BehaviourTrees;
@@ -117,12 +118,64 @@ public class BattleTests
     {
         Booted();
         var k = Put("Knight", Alliances.Player1, Vector3.zero);
-        var buff = new StatsBuffData { Attacker = k, Receiver = k, Limit = 1, ModifierMap = new Dictionary<Stats, float> { { Stats.Damage, 1.5f } } };
+        var stats = k.GetComponent<StatsController>(); float delay = stats.AttackDelay;
+        var buff = new StatsBuffData { Attacker = k, Receiver = k, Limit = 1, ModifierMap = new Dictionary<Stats, float> { { Stats.Damage, 1.5f }, { Stats.AttackSpeed, 2f } } };
         k.Post(Events.BuffStats, buff);
         k.Post(Events.BuffStats, buff);
         Assert.Equal(60f, k.Damage);
+        Assert.Equal(delay / 2, stats.AttackDelay, 3);
+        // A second knight's buff is refused at the limit, so its revert undoes nothing.
+        var other = new StatsBuffData { Attacker = Put("Knight", Alliances.Player1, new Vector3(5, 0, 0)), Receiver = k, Limit = 1, ModifierMap = buff.ModifierMap };
+        k.Post(Events.BuffStats, other);
+        k.Post(Events.RevertStats, other);
+        Assert.Equal(60f, k.Damage);
         k.Post(Events.RevertStats, buff);
         Assert.Equal(40f, k.Damage);
+        Assert.Equal(delay, stats.AttackDelay, 3);
+    }
+
+    [Fact]
+    public void ARallyBuffsTheFriendsAroundItWhicheverWayItFaces()
+    {
+        var p = Booted();
+        var lord = Put("Warlord", Alliances.Player1, Vector3.zero);
+        lord.transform.rotation = Quaternion.Euler(0, 180, 0);
+        var ally = Put("Knight", Alliances.Player1, new Vector3(0, 0, 3));
+        new IncreaseStatsAbility { Caster = lord, ExtraData = "1|6|Friend||false|Damage=1.2" }.Cast(lord);
+        p.Do("wait 0.5");
+        Assert.Equal(1.2f * 40, ally.Damage, 3);
+    }
+
+    [Fact]
+    public void ACommaLocaleReadsTheDotDecimalsOfCardsAbilitiesAndTitleData()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            var p = Placing();
+            var deck = PlayerInfos.Instance.MyDeck.AllDecks[PlayerInfos.Instance.MyDeck.SelectedDeck].AllCards;
+            int slot = deck.FindIndex(c => PlayerInfos.Instance.MyCards.RetCard(c.itemId).Level > 1);
+            EnergyManager.energyManager.CurValue = 10;
+            p.Do("wait 2", "click CardSlot" + slot, MatchTests.Tap(new Vector3(0, 0, -9)));
+            var mine = SpawnManager.Instance.SoldiersSpawned.Single().GetComponent<Unit>();
+            var card = PlayerInfos.Instance.AllCards.RetCard(mine.Data.Id.ToString());
+            float Num(string key) => float.Parse(card.DataValue(key), CultureInfo.InvariantCulture);
+            Assert.Equal((Num("Speed"), Num("Range")), (mine.Data.MovementSpeed, mine.Data.AttackRange));
+            Assert.Equal(Mathf.Round(Num("Health") * Mathf.Pow(1.1f, mine.GetComponent<AiSpawnController>().Level - 1)), mine.Data.Health);
+            var rage = Put("Berserker", Alliances.Player1, new Vector3(6, 0, 10));
+            rage.Post(Events.UnitAbilityAttack, new AbilityAttackData { Attacker = rage, Defender = rage, Damage = 100 });
+            var lord = Put("Warlord", Alliances.Player1, new Vector3(-6, 0, 10)); var ally = Put("Knight", Alliances.Player1, new Vector3(-6, 0, 9));
+            new IncreaseStatsAbility { Caster = lord, ExtraData = lord.Data.Ability.ExtraData }.Cast(lord);
+            p.Do("wait 1");
+            Assert.Equal(55f, rage.Damage);
+            Assert.Equal(1.2f * 40, ally.Damage, 3);
+            rage.Post(Events.UnitAbilityAttack, new AbilityAttackData { Attacker = rage, Defender = rage, Damage = 250 });
+            p.Do("wait 1");
+            Assert.Equal(1.5f * 55, rage.Damage, 3);
+            Assert.False(p.Failed, p.Log);
+        }
+        finally { CultureInfo.CurrentCulture = culture; }
     }
 
     [Fact]
@@ -273,6 +326,7 @@ public class BattleTests
         var burnt = Put("Knight", Alliances.Player1, new Vector3(0, 0, 3));
         var behind = Put("Knight", Alliances.Player1, new Vector3(0, 0, -3));
         var friend = Put("Knight", Alliances.Player2, new Vector3(1, 0, 3));
+        var high = Put("Knight", Alliances.Player1, new Vector3(-1, 2.5f, 3));
         var alchemist = Put("Alchemist", Alliances.Player1, new Vector3(10, 0, 0));
         var foe = Put("Knight", Alliances.Player2, new Vector3(10, 0, 6));
         dragon.Data.Feats.Clear();
@@ -281,6 +335,7 @@ public class BattleTests
         float Mod(Unit u) => Mathf.Pow(1.1f, u.GetComponent<AiSpawnController>().Level - 1);
         Assert.InRange(burnt.Health, 400 - 20 * Mod(dragon) * 0.96f - 1, 400 - 20 * Mod(dragon) * 0.96f);
         Assert.InRange(foe.Health, 400 - 15 * Mod(alchemist) * 0.96f - 1, 400 - 15 * Mod(alchemist) * 0.96f);
+        Assert.True(high.Health < 400, "a foe higher up in the cone burns too");
         Assert.Equal(400f, behind.Health);
         Assert.Equal(400f, friend.Health);
         Assert.False(p.Failed, p.Log);

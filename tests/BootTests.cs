@@ -17,8 +17,15 @@ public class BootTests
     public void BootLogsInWithTheDeviceAndFillsTheMenu()
     {
         var p = new Play();
-        var s = p.Do("wait 3", "show");
+        // Switched off and on before the login, as scene toggling does: the login still loads the player once.
+        var loader = Play.One<PlayerInfosCalls>(); loader.enabled = false; loader.enabled = true;
+        int titleData = 0; PlayfabSuccessHandler.PlayfabOnGetTitleData count = r => titleData++;
+        PlayfabSuccessHandler.OnPlayfabOnGetTitleData += count;
+        string s;
+        try { s = p.Do("wait 3", "show"); p.Do("wait 2"); }
+        finally { PlayfabSuccessHandler.OnPlayfabOnGetTitleData -= count; }
         Assert.False(p.Failed, p.Log);
+        Assert.Equal(1, titleData);
         var me = StandIn.Account(PlayfabCalls.PlayfabId);
         Assert.Equal(SystemInfo.deviceUniqueIdentifier, me.CustomId);
         foreach (var line in new[] { "level_Txt: 1", "exp_Txt: 0/100", "coins_Txt: " + me.Currency["EC"], "gems_Txt: " + me.Currency["EG"], "trophies_Txt: 0" })

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using My_General;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class GeneralTests
@@ -23,6 +24,48 @@ public class GeneralTests
         var odd = MessageValues.ListsToValue(new[] { "boolean", "vector3", "nothing" }, new[] { "TRUE!", "1|2", "x" });
         Assert.True(odd.Booleans[0]);
         Assert.Equal(Vector3.zero, odd.Vector3s[0]);
+        var other = MessageValues.RetMessageValues(new Vector2(1, 2), 5L, (short)6);
+        Assert.Empty(other.Vector3s);
+        Assert.Equal(new List<int> { 5, 6 }, other.Integers);
+    }
+
+    [Fact]
+    public void HasFlagChecksEveryBitOfACombinedMask()
+    {
+        var both = EpicSim3.Battle.ProjectileDetails.Sticky | EpicSim3.Battle.ProjectileDetails.Aoe;
+        Assert.True(EnumExtensions.HasFlag(both, both));
+        Assert.False(EnumExtensions.HasFlag(EpicSim3.Battle.ProjectileDetails.Aoe, both));
+        Assert.Throws<System.ArgumentException>(() => EnumExtensions.HasFlag(both, KeyCode.A));
+    }
+
+    [Fact]
+    public void AButtonSwitchedOffUnderAClosedGroupStaysOffWhenItOpens()
+    {
+        var group = new GameObject("g").AddComponent<CanvasGroup>();
+        var b = new GameObject("b").AddComponent<Button>();
+        b.transform.SetParent(group.transform);
+        group.interactable = false;
+        GeneralCalls.ChangeButtonInteractable(b.gameObject, false);
+        group.interactable = true;
+        Assert.False(b.IsInteractable());
+    }
+
+    [Fact]
+    public void ToggleSenderSendsItsDefaultsInOrderOnEveryToggle()
+    {
+        var got = new List<string>();
+        MainCallManager.CallMethod a = c => got.Add(string.Join(",", c.values.Strings));
+        MainCallManager.OnCallMethod += a;
+        try
+        {
+            new GameObject("m").AddComponent<MainCallManager>();
+            var s = new GameObject("t", typeof(Toggle)).AddComponent<ToggleSender>();
+            s.DefaultValues = new CallValues { ID = "T" }; s.DefaultValues.values.Strings.AddRange(new[] { "a", "b" });
+            s.TextsToSend.Add(new GameObject("x").AddComponent<Text>()); s.TextsToSend[0].text = "a";
+            s.OnToggled(true); s.OnToggled(false);
+        }
+        finally { MainCallManager.OnCallMethod -= a; }
+        Assert.Equal(new[] { "a,b,a", "a,b,a" }, got);
     }
 
     [Fact]

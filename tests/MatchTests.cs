@@ -30,7 +30,12 @@ public class MatchTests
         Assert.True(PhotonNetwork.inRoom && PhotonNetwork.isMasterClient && ArenaManager.Instance.isAiArmy);
         Assert.False(PhotonNetwork.room.IsOpen || PhotonNetwork.room.IsVisible);
         Assert.Null(Shell.Find("Cancel_Btn"));
-        p.Do("wait 2", "click CardSlot1", Tap(new Vector3(0, 0, -9)), "wait 100");
+        p.Do("wait 2", "click CardSlot1", Tap(new Vector3(0, 0, -9)), "wait 25");
+        var foes = SpawnManager.Instance.SoldiersSpawnedEnemy;
+        Assert.NotEmpty(foes);
+        Assert.Equal(foes.Distinct().Count(), foes.Count);
+        Assert.True(My_Network.RoomManager.RoomHasProperty("Arena_Trophy"));
+        p.Do("wait 75");
         var phases = calls.Select(c => c.id).Where(i => new[] { "Player1Joined", "StartBattlePrepare", "Ready", "Won", "Lost", "Tie", "BattleFinished" }.Contains(i)).ToList();
         Assert.Equal(new[] { "Player1Joined", "StartBattlePrepare", "Ready" }, phases.Take(3));
         Assert.Contains(phases[3], new[] { "Won", "Lost", "Tie" });
@@ -48,6 +53,21 @@ public class MatchTests
         Assert.Empty(Object.FindObjectsOfType<Unit>());
         p.Do("click Battle_Btn", "wait 20");
         Assert.True(PhotonNetwork.inRoom && Timer.Instance.ThisGameState == PublicEnums.GameState.ArmySpawning);
+        Assert.False(p.Failed, p.Log);
+    }
+
+    [Fact]
+    public void LeavingTheRoomRemovesTheTroopsAndTheirAreas()
+    {
+        var p = Search(new List<(string, float)>());
+        p.Do("wait 2", "click CardSlot1", Tap(new Vector3(0, 0, -9)), "wait 15");
+        var troops = SpawnManager.Instance.SoldiersSpawned.Concat(SpawnManager.Instance.SoldiersSpawnedEnemy).ToList();
+        var areas = Object.FindObjectsOfType<AreaSet>(true);
+        Assert.Contains(areas, a => !a.gameObject.activeSelf);
+        p.Do("click Restart_Btn", "wait 1");
+        Assert.False(PhotonNetwork.inRoom);
+        Assert.All(troops, t => Assert.True(t == null));
+        Assert.All(areas, a => Assert.True(a == null));
         Assert.False(p.Failed, p.Log);
     }
 

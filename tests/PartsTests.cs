@@ -11,8 +11,8 @@ public class PartsTests
     public void LoadingTipsCycleAndWrap()
     {
         var p = new Play(() => PlayFab.StandIn.Reachable = false);
-        var seen = new[] { p.Do("show"), p.Do($"wait {Parts.TipDelay}", "show"), p.Do($"wait {Parts.TipDelay}", "show") }.Select(o => Line(o, "Tip_Txt"));
-        Assert.Equal(new[] { 1, 2, 0 }.Select(i => "Tip_Txt: " + Parts.Tips[i]), seen);
+        var seen = new[] { p.Do("show"), p.Do($"wait {Parts.TipDelay}", "show"), p.Do($"wait {Parts.TipDelay}", "show"), p.Do($"wait {Parts.TipDelay}", "show") }.Select(o => Line(o, "Tip_Txt"));
+        Assert.Equal(new[] { 0, 1, 2, 0 }.Select(i => "Tip_Txt: " + Parts.Tips[i]), seen);
     }
 
     [Fact]

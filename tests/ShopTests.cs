@@ -105,11 +105,24 @@ public class ShopTests
         int rolls = Account.Catalog(null).Single(c => c.ItemId == Stats.MyCrates[0].CrateId).Container.ResultTableContents.Count;
         StartedAgo(TimeSpan.FromHours(Stats.MyCrates[0].hoursNeedToUnlock) + TimeSpan.FromMinutes(1));
         Assert.Contains("Open", Lines(p.Do("wait 1", "show"), "info_Txt"));
+        var crates = Play.One<CratesManagersV2>(); crates.enabled = false; crates.enabled = true;
         var o = p.Do("click ChestSlot0/slot_Img", "wait 3", "show");
         Assert.Equal(500, Me.Currency["EG"]);
         Assert.Empty(Stats.MyCrates);
         Assert.True(Uses >= before + rolls);
         Assert.Equal(1 + rolls, Lines(o, "RewardText").Length);
+    }
+
+    [Fact]
+    public void ACancelledGemOfferLeavesItsChestWhenAnotherOpens()
+    {
+        var p = WithCrate(2);
+        p.Do("click ChestSlot0/slot_Img", "click unlock_Btn", "wait 1");
+        var first = Stats.MyCrates.Single(c => c.placeId == 0).CratesInstanceId;
+        p.Do("click ChestSlot0/slot_Img", "click back_Btn", "click ChestSlot1/slot_Img", "click forceUnlock_Btn", "wait 3");
+        Assert.Equal(new[] { first }, Stats.MyCrates.Select(c => c.CratesInstanceId));
+        Assert.Equal(first, Me.Inventory.Single(i => i.ItemClass == "Crate").ItemInstanceId);
+        Assert.False(p.Failed);
     }
 
     [Fact]

@@ -22,9 +22,9 @@ namespace EpicSim3
 
             for (var i = 0; i < numColliders; i++)
             {
-                var directionBetween = (_colliders[i].transform.position - origin).normalized;
+                var directionBetween = Vector3.ProjectOnPlane(_colliders[i].transform.position - origin, Vector3.up).normalized;
 
-                float angle = Vector3.SignedAngle(directionBetween, forwardDirection.normalized, Vector3.up);
+                float angle = Vector3.SignedAngle(directionBetween, Vector3.ProjectOnPlane(forwardDirection, Vector3.up).normalized, Vector3.up);
 
                 if (!(Mathf.Abs(angle) <= coneAngle)) continue;
                 

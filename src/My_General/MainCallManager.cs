@@ -207,9 +207,8 @@ namespace My_General
             if (!buttonHolder.GetComponent<UnityEngine.UI.Button>())
                 return;
 
-            // IsInteractable also reflects parent CanvasGroups, so this compares the effective
-            // state, not just the field.
-            if( buttonHolder.GetComponent<UnityEngine.UI.Button>().IsInteractable()!=newValue)
+            // The field is compared, not IsInteractable, which also reflects parent CanvasGroups.
+            if( buttonHolder.GetComponent<UnityEngine.UI.Button>().interactable!=newValue)
             buttonHolder.GetComponent<UnityEngine.UI.Button>().interactable = newValue;  
 
         }
@@ -359,18 +358,20 @@ namespace My_General
                 
 
                 // Matches on the lowercased full type name, e.g. System.Int32 hits "int" and float
-                // is System.Single. The first match wins; unmatched types are dropped.
+                // is System.Single. The first match wins; unmatched types and vectors other than
+                // Vector3 are dropped, and other integer types are converted to int.
                 if (parameters[x].GetType().ToString().ToLower().Contains("string"))
                 {
                     value.Strings.Add((string)parameters[x]);
                 }
                 else if (parameters[x].GetType().ToString().ToLower().Contains("vector"))
                 {
-                    value.Vector3s.Add((Vector3)parameters[x]);
+                    if (parameters[x] is Vector3)
+                        value.Vector3s.Add((Vector3)parameters[x]);
                 }
                 else if (parameters[x].GetType().ToString().ToLower().Contains("int"))
                 {
-                    value.Integers.Add((int)parameters[x]);
+                    value.Integers.Add(Convert.ToInt32(parameters[x]));
                 }
                 else if (parameters[x].GetType().ToString().ToLower().Contains("single"))
                 {

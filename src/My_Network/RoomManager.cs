@@ -16,8 +16,6 @@ namespace My_Network
         #region Properties
         public static bool RoomHasProperty(string propertyName)
         {
-            if (!PhotonNetwork.insideLobby)
-                return false;
             if (!PhotonNetwork.inRoom)
                 return false;
             if (PhotonNetwork.room.CustomProperties[propertyName] == null)

@@ -1,5 +1,6 @@
 using Prime31.MessageKitLite;
 using UnityEngine;
+using System.Globalization;
 
 namespace EpicSim3.Battle
 {
@@ -27,8 +28,8 @@ namespace EpicSim3.Battle
                 // default of zero or false.
                 var split = value.Split('|');
 
-                float.TryParse(split[0], out _range);
-                float.TryParse(split[1], out _damage);
+                float.TryParse(split[0], NumberStyles.Float, CultureInfo.InvariantCulture, out _range);
+                float.TryParse(split[1], NumberStyles.Float, CultureInfo.InvariantCulture, out _damage);
                 bool.TryParse(split[2], out _canTargetAllies);
             }
         }

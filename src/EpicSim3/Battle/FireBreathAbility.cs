@@ -2,6 +2,7 @@ using System.Collections;
 using Prime31.MessageKitLite;
 using UnityEngine;
 using UnityEngine.AI;
+using System.Globalization;
 
 namespace EpicSim3.Battle
 {
@@ -47,10 +48,10 @@ namespace EpicSim3.Battle
 
                 // Expects "damage|duration|range|angle"; float.Parse throws if any field is
                 // malformed.
-                _damage = float.Parse(data[0]);
-                _duration = float.Parse(data[1]);
-                _range = float.Parse(data[2]);
-                _angle = float.Parse(data[3]);
+                _damage = float.Parse(data[0], CultureInfo.InvariantCulture);
+                _duration = float.Parse(data[1], CultureInfo.InvariantCulture);
+                _range = float.Parse(data[2], CultureInfo.InvariantCulture);
+                _angle = float.Parse(data[3], CultureInfo.InvariantCulture);
             }
         }
 

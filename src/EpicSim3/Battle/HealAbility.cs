@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Prime31.MessageKitLite;
+using System.Globalization;
 
 namespace EpicSim3.Battle
 {
@@ -27,8 +28,8 @@ namespace EpicSim3.Battle
             {
                 var data = value.Split('|');
 
-                float.TryParse(data[0], out _amount);
-                float.TryParse(data[1], out _radius);
+                float.TryParse(data[0], NumberStyles.Float, CultureInfo.InvariantCulture, out _amount);
+                float.TryParse(data[1], NumberStyles.Float, CultureInfo.InvariantCulture, out _radius);
             }
         }
 

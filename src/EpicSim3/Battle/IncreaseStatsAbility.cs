@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Prime31.MessageKitLite;
 using UnityEngine;
+using System.Globalization;
 
 namespace EpicSim3.Battle
 {
@@ -31,7 +32,7 @@ namespace EpicSim3.Battle
                 // Expects "limit|radius|Friend or Foe|comma-separated
                 // ids|targetSelf|Stat=value...". An empty id list means any unit id qualifies.
                 _limit = int.Parse(data[0]);
-                _radius = float.Parse(data[1]);
+                _radius = float.Parse(data[1], CultureInfo.InvariantCulture);
                 _target = data[2];
                 _targetIds = string.IsNullOrEmpty(data[3])
                     ? null
@@ -42,7 +43,7 @@ namespace EpicSim3.Battle
                 {
                     string[] sub = data[i].Split('=');
                     // Dictionary.Add throws if the same stat is listed twice.
-                    _buffMap.Add((Stats) Enum.Parse(typeof(Stats), sub[0], false), float.Parse(sub[1]));
+                    _buffMap.Add((Stats) Enum.Parse(typeof(Stats), sub[0], false), float.Parse(sub[1], CultureInfo.InvariantCulture));
                 }
             }
         }
@@ -84,12 +85,11 @@ namespace EpicSim3.Battle
 
         private IEnumerator<WaitForEndOfFrame> loopAuraPulse()
         {
-            var rangeVector = new Vector3(0.0f, 0.0f, _radius);
             while (true)
             {
-                // The sphere starts one radius behind along world z and sweeps forward one radius
+                // The sphere starts one radius behind the caster and sweeps forward one radius
                 // along the caster's facing.
-                RaycastHit[] hits = Physics.SphereCastAll(Caster.transform.position - rangeVector, _radius, Caster.transform.forward, _radius);
+                RaycastHit[] hits = Physics.SphereCastAll(Caster.transform.position - Caster.transform.forward * _radius, _radius, Caster.transform.forward, _radius);
                 List<Unit> unitsHit = filterAndConvertHits(Caster, hits).ToList();
 
                 // Only units newly in range get buffed, and only those that have left get

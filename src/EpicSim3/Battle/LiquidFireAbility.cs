@@ -2,6 +2,7 @@ using System.Collections;
 using Prime31.MessageKitLite;
 using UnityEngine;
 using UnityEngine.AI;
+using System.Globalization;
 
 namespace EpicSim3.Battle
 {
@@ -51,10 +52,10 @@ namespace EpicSim3.Battle
             {
                 var data = value.Split('|');
 
-                _damage = float.Parse(data[0]);
-                _duration = float.Parse(data[1]);
-                _range = float.Parse(data[2]);
-                _angle = float.Parse(data[3]);
+                _damage = float.Parse(data[0], CultureInfo.InvariantCulture);
+                _duration = float.Parse(data[1], CultureInfo.InvariantCulture);
+                _range = float.Parse(data[2], CultureInfo.InvariantCulture);
+                _angle = float.Parse(data[3], CultureInfo.InvariantCulture);
             }
         }
 

@@ -7,6 +7,7 @@ using NodeCanvas.BehaviourTrees;
 using Prime31.MessageKitLite;
 using UnityEngine;
 using UnityEngine.AI;
+using System.Globalization;
 
 namespace EpicSim3.Battle
 {
@@ -142,8 +143,9 @@ namespace EpicSim3.Battle
         private void spawnMinion([NotNull] MinionData minionData)
         {
             // Throws if no pool exists for the prefab id, which is the case online before a room
-            // is joined.
-            var minion = _poolMap[minionData.PrefabId].Unpark.GetComponent<Minion>();
+            // is joined. A non-master client's empty pool hands out nothing.
+            var minion = _poolMap[minionData.PrefabId].Unpark?.GetComponent<Minion>();
+            if (minion == null) return;
 
             if (minion.GetComponent<Animator>())
             {
@@ -153,9 +155,9 @@ namespace EpicSim3.Battle
             
             if (PlayerInfos.Instance && !PhotonNetwork.offlineMode)
             {   
-                // Online, nothing is spawned before the battle starts; the unparked minion is not
-                // returned to the pool on this path.
-                if (!Timer.battleStarted) {Debug.Log("Battle didn't begin"); return;}
+                // Online, nothing is spawned before the battle starts; the unparked minion goes
+                // back to its pool.
+                if (!Timer.battleStarted) {Debug.Log("Battle didn't begin"); _poolMap[minionData.PrefabId].Park(minion); return;}
                 if (minion.GetComponent<PhotonView>() && minion.GetComponent<PhotonView>().owner != PhotonNetwork.masterClient) minion.GetComponent<PhotonView>().TransferOwnership(PhotonNetwork.masterClient);
                 // Summons are matched by their item id as a string against the minion's numeric
                 // data id.
@@ -169,8 +171,8 @@ namespace EpicSim3.Battle
 
                     // float.Parse on an empty default throws if a summon lacks Health or Damage,
                     // and the same holds for Speed, Range, Defence and Delay below.
-                    float newHealth = float.Parse(thisSummon.DataValue("Health", string.Empty));
-                    float newDamage = float.Parse(thisSummon.DataValue("Damage", string.Empty));
+                    float newHealth = float.Parse(thisSummon.DataValue("Health", string.Empty), CultureInfo.InvariantCulture);
+                    float newDamage = float.Parse(thisSummon.DataValue("Damage", string.Empty), CultureInfo.InvariantCulture);
 
                     // Stats grow geometrically with the owner's level: with the default 1.1 and
                     // level 3, a damage of 10 becomes 10 × 1.331 = 13.31, rounded to 13. Health
@@ -183,10 +185,10 @@ namespace EpicSim3.Battle
                     // Receivers read these lists by position, so the order of the adds here is the
                     // message format and must not change.
                     newMess.Floats.Add(newHealth);
-                    newMess.Floats.Add(float.Parse(thisSummon.DataValue("Speed", string.Empty)));
-                    newMess.Floats.Add(float.Parse(thisSummon.DataValue("Range", string.Empty)));
-                    newMess.Floats.Add(float.Parse(thisSummon.DataValue("Defence", string.Empty)));
-                    newMess.Floats.Add(float.Parse(thisSummon.DataValue("Delay", string.Empty)));
+                    newMess.Floats.Add(float.Parse(thisSummon.DataValue("Speed", string.Empty), CultureInfo.InvariantCulture));
+                    newMess.Floats.Add(float.Parse(thisSummon.DataValue("Range", string.Empty), CultureInfo.InvariantCulture));
+                    newMess.Floats.Add(float.Parse(thisSummon.DataValue("Defence", string.Empty), CultureInfo.InvariantCulture));
+                    newMess.Floats.Add(float.Parse(thisSummon.DataValue("Delay", string.Empty), CultureInfo.InvariantCulture));
                     newMess.Floats.Add(newDamage);
                     
                     newMess.Strings.Add(thisSummon.DataValue("DeathParticle", string.Empty));
@@ -198,12 +200,12 @@ namespace EpicSim3.Battle
                         newMess.Booleans.Add(false);
                     }
 
-                    newMess.Floats.Add(float.Parse(thisSummon.DataValue("AoeRange", "1")));
-                    newMess.Floats.Add(float.Parse(thisSummon.DataValue("DeathParticleScale", "1")));
+                    newMess.Floats.Add(float.Parse(thisSummon.DataValue("AoeRange", "1"), CultureInfo.InvariantCulture));
+                    newMess.Floats.Add(float.Parse(thisSummon.DataValue("DeathParticleScale", "1"), CultureInfo.InvariantCulture));
                     newMess.Integers.Add(int.Parse(thisSummon.DataValue("Projectile_Type", "0")));
                     newMess.Integers.Add(int.Parse(thisSummon.DataValue("Projectile_Details", "0")));
-                    newMess.Floats.Add(float.Parse(thisSummon.DataValue("Projectile_TravelTime", "0")));
-                    newMess.Floats.Add(float.Parse(thisSummon.DataValue("Mass", "10")));
+                    newMess.Floats.Add(float.Parse(thisSummon.DataValue("Projectile_TravelTime", "0"), CultureInfo.InvariantCulture));
+                    newMess.Floats.Add(float.Parse(thisSummon.DataValue("Mass", "10"), CultureInfo.InvariantCulture));
 
                     // Stats reach every client by remote call keyed on the object name, which is
                     // why pooled networked objects need distinct names.

@@ -27,8 +27,8 @@ namespace EpicSim3.Battle
         private readonly Transform _parent;
 
         /// <summary>
-        /// Can return null or throw when online on a non-master client, because growth there adds
-        /// nothing to an empty stack.
+        /// Returns null when online on a non-master client, because growth there adds nothing to
+        /// an empty stack.
         /// </summary>
         public GameObject Unpark
         {
@@ -38,6 +38,7 @@ namespace EpicSim3.Battle
                 {
                     increaseStackSize();   
                     Debug.LogWarningFormat("Increasing pool size for {0}", _prefab.name);
+                    if (_stack.Count == 0) return null;
                 }
 
                 var poolable = _stack.Pop();

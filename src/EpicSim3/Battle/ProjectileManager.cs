@@ -168,6 +168,7 @@ namespace EpicSim3.Battle
                 case Events.FireProjectile:
                 {
                     var go = _poolMap[payload.ProjectileType].Unpark;
+                    if (go == null) break;
                     var projectile = go.GetComponent<IProjectile>();
                     // Handlers are added on every fire; whether earlier subscriptions stay on a
                     // reused projectile depends on IProjectile.

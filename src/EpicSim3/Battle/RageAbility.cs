@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Prime31.MessageKitLite;
 using UnityEngine;
+using System.Globalization;
 
 namespace EpicSim3.Battle
 {
@@ -24,12 +25,12 @@ namespace EpicSim3.Battle
                 var data = value.Split('|');
 
                 // Fraction of maximum health; 0.3 enrages at or below 30% health.
-                float.TryParse(data[0], out _healthModifier);
+                float.TryParse(data[0], NumberStyles.Float, CultureInfo.InvariantCulture, out _healthModifier);
 
                 for (int i = 1; i < data.Length; i++)
                 {
                     string[] sub = data[i].Split('=');
-                    _buffMap.Add((Stats) Enum.Parse(typeof(Stats), sub[0], false), float.Parse(sub[1]));
+                    _buffMap.Add((Stats) Enum.Parse(typeof(Stats), sub[0], false), float.Parse(sub[1], CultureInfo.InvariantCulture));
                 }
             }
         }

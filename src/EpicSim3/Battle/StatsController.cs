@@ -59,6 +59,7 @@ namespace EpicSim3.Battle
         public float Defense { get; private set; }
         float _attackSpeed;
         readonly Dictionary<int, int> _appliedBuffsCount = new Dictionary<int, int>();
+        readonly List<Unit> _appliedBuffsFrom = new List<Unit>();
 
         public float AttackDelay { get; set; }
 
@@ -70,10 +71,11 @@ namespace EpicSim3.Battle
             }
             private set
             {
+                // Scales the delay by old speed / new speed: doubling speed halves the delay and
+                // going back restores it. Init sets AttackSpeed before AttackDelay, so the first
+                // set scales the old delay.
+                AttackDelay *= _attackSpeed / value;
                 _attackSpeed = value;
-                // Scales the delay by 1/speed: doubling speed halves the delay. Init sets
-                // AttackSpeed before AttackDelay, so the first set scales the old delay.
-                AttackDelay *= 1 / value;
                 if (_animator)
                 {
                     _animator.SetFloat("AttackAnimSpeed", value);
@@ -131,6 +133,7 @@ namespace EpicSim3.Battle
                 prop.SetValue(this, (float)prop.GetValue(this, null) * modifier.Value, null);
             }
             _appliedBuffsCount[attackerId]++;
+            _appliedBuffsFrom.Add(buffData.Attacker);
 
             if (_appliedBuffsCount[attackerId] == 1)
                 _vfxController.PlayBuffReceived(attackerId);
@@ -139,6 +142,9 @@ namespace EpicSim3.Battle
         void revertStats(StatsBuffData buffData)
         {
             int attackerId = buffData.Attacker.Data.Id;
+            // A revert whose buff was refused at the limit has nothing to undo.
+            if (!_appliedBuffsFrom.Remove(buffData.Attacker))
+                return;
             foreach (Stats stat in buffData.BuffedStats)
             {
                 PropertyInfo prop = GetType().GetProperty(stat.ToString());

@@ -24,12 +24,12 @@ namespace EpicSim3.Battle.Ai
 
         protected override void OnExecute()
         {
-            this.AddObserver(Events.AttackAnimationEnded);
+            this.AddObserver(evt);
         }
 
         protected override void OnStop()
         {
-            this.RemoveObserver(Events.AttackAnimationEnded);
+            this.RemoveObserver(evt);
         }
 
         /// <summary>

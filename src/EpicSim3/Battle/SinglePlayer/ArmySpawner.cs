@@ -10,6 +10,7 @@ using My_Network;
 using UnityEngine;
 using UnityEngine.AI;
 using Object = UnityEngine.Object;
+using System.Globalization;
 
 namespace EpicSim3.Battle.SinglePlayer
 {
@@ -400,7 +401,7 @@ namespace EpicSim3.Battle.SinglePlayer
                         // the prefab's own x scale is used.
                         if (PlayerInfos.Instance.MyGeneralStats.RetValue("UseUnityScale", "0") == "0")
                         {
-                            Single.TryParse(card.DataValue("Scale"), out scale);
+                            Single.TryParse(card.DataValue("Scale"), NumberStyles.Float, CultureInfo.InvariantCulture, out scale);
                         }
                         else
                         {
@@ -475,8 +476,8 @@ namespace EpicSim3.Battle.SinglePlayer
                         RPCManager.Instance.AddCall(spawnedTroop.transform.name, "AssignLevel", mess, "All");
                         //level up the unit
                         mess = new MessageValues();
-                        float health = float.Parse(card.DataValue("Health"));
-                        float Damage = float.Parse(card.DataValue("Damage"));
+                        float health = float.Parse(card.DataValue("Health"), CultureInfo.InvariantCulture);
+                        float Damage = float.Parse(card.DataValue("Damage"), CultureInfo.InvariantCulture);
                         if (isTutorialBattle)
                         {
                             // Tutorial troops are weakened to 70% of their health and damage.
@@ -496,10 +497,10 @@ namespace EpicSim3.Battle.SinglePlayer
                         // The receiver reads these values by position, so the order and types of
                         // the values added here must stay the same.
                         mess.Floats.Add(health);
-                        mess.Floats.Add(float.Parse(card.DataValue("Speed")));
-                        mess.Floats.Add(float.Parse(card.DataValue("Range")));
-                        mess.Floats.Add(float.Parse(card.DataValue("Defence")));
-                        mess.Floats.Add(float.Parse(card.DataValue("Delay")));
+                        mess.Floats.Add(float.Parse(card.DataValue("Speed"), CultureInfo.InvariantCulture));
+                        mess.Floats.Add(float.Parse(card.DataValue("Range"), CultureInfo.InvariantCulture));
+                        mess.Floats.Add(float.Parse(card.DataValue("Defence"), CultureInfo.InvariantCulture));
+                        mess.Floats.Add(float.Parse(card.DataValue("Delay"), CultureInfo.InvariantCulture));
                         mess.Floats.Add(Damage);
                         mess.Strings.Add(card.DataValue("DeathParticle"));
                         mess.Strings.Add(card.DataValue("AbilityId"));
@@ -514,19 +515,19 @@ namespace EpicSim3.Battle.SinglePlayer
                         }
                         // Optional fields fall back to defaults, but required fields use
                         // float.Parse and throw if a value is missing or not a number.
-                        mess.Floats.Add(float.Parse(card.DataValue("AoeRange", "1")));
-                        mess.Floats.Add(float.Parse(card.DataValue("DeathParticleScale", "1")));
+                        mess.Floats.Add(float.Parse(card.DataValue("AoeRange", "1"), CultureInfo.InvariantCulture));
+                        mess.Floats.Add(float.Parse(card.DataValue("DeathParticleScale", "1"), CultureInfo.InvariantCulture));
                         mess.Integers.Add(int.Parse(card.DataValue("Projectile_Type", "0")));
                         mess.Integers.Add(int.Parse(card.DataValue("Projectile_Details", "0")));
-                        mess.Floats.Add(float.Parse(card.DataValue("Projectile_TravelTime", "0")));
+                        mess.Floats.Add(float.Parse(card.DataValue("Projectile_TravelTime", "0"), CultureInfo.InvariantCulture));
 
                         RPCManager.Instance.AddCall(editorname, "AssignStats", mess, "All");
                         //assign our go to pos
                         float startScale;
                         // The troop is sent to its position only when both scale values parse, and
                         // this also overwrites scale.
-                        if (Single.TryParse(card.DataValue("Base Scale"), out startScale) &&
-                            Single.TryParse(card.DataValue("Scale"), out scale))
+                        if (Single.TryParse(card.DataValue("Base Scale"), NumberStyles.Float, CultureInfo.InvariantCulture, out startScale) &&
+                            Single.TryParse(card.DataValue("Scale"), NumberStyles.Float, CultureInfo.InvariantCulture, out scale))
                         {
                             mess = new MessageValues();
                             mess.Vector3s.Add(entry.Position);

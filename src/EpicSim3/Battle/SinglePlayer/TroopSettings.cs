@@ -33,11 +33,13 @@ namespace EpicSim3.Battle.SinglePlayer
         {
             Debug.Log("Load " + path);
             var serializer = new XmlSerializer(typeof(TroopSettings));
-            FileStream reader = new FileStream(path, FileMode.Open);
-            TroopSettings troopSettings = new TroopSettings();
-            troopSettings = serializer.Deserialize(reader) as TroopSettings;
-            reader.Close();
-            return troopSettings;
+            using (FileStream reader = new FileStream(path, FileMode.Open))
+            {
+                TroopSettings troopSettings = new TroopSettings();
+                troopSettings = serializer.Deserialize(reader) as TroopSettings;
+                reader.Close();
+                return troopSettings;
+            }
         }
     }
 }
