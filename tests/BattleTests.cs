@@ -33,6 +33,14 @@ public class BattleTests
 
     static Play Booted() { var p = new Play(); p.Do("wait 8"); return p; }
 
+    // The device's locale writes decimals with a comma while the game's data uses dots.
+    sealed class CommaLocale : System.IDisposable
+    {
+        readonly CultureInfo was = CultureInfo.CurrentCulture;
+        public CommaLocale() => CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        public void Dispose() => CultureInfo.CurrentCulture = was;
+    }
+
     static Play Placing()
     {
         var p = MatchTests.Search(new List<(string, float)>());
@@ -149,33 +157,28 @@ public class BattleTests
     [Fact]
     public void ACommaLocaleReadsTheDotDecimalsOfCardsAbilitiesAndTitleData()
     {
-        var culture = CultureInfo.CurrentCulture;
-        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-        try
-        {
-            var p = Placing();
-            var deck = PlayerInfos.Instance.MyDeck.AllDecks[PlayerInfos.Instance.MyDeck.SelectedDeck].AllCards;
-            int slot = deck.FindIndex(c => PlayerInfos.Instance.MyCards.RetCard(c.itemId).Level > 1);
-            EnergyManager.energyManager.CurValue = 10;
-            p.Do("wait 2", "click CardSlot" + slot, MatchTests.Tap(new Vector3(0, 0, -9)));
-            var mine = SpawnManager.Instance.SoldiersSpawned.Single().GetComponent<Unit>();
-            var card = PlayerInfos.Instance.AllCards.RetCard(mine.Data.Id.ToString());
-            float Num(string key) => float.Parse(card.DataValue(key), CultureInfo.InvariantCulture);
-            Assert.Equal((Num("Speed"), Num("Range")), (mine.Data.MovementSpeed, mine.Data.AttackRange));
-            Assert.Equal(Mathf.Round(Num("Health") * Mathf.Pow(1.1f, mine.GetComponent<AiSpawnController>().Level - 1)), mine.Data.Health);
-            var rage = Put("Berserker", Alliances.Player1, new Vector3(6, 0, 10));
-            rage.Post(Events.UnitAbilityAttack, new AbilityAttackData { Attacker = rage, Defender = rage, Damage = 100 });
-            var lord = Put("Warlord", Alliances.Player1, new Vector3(-6, 0, 10)); var ally = Put("Knight", Alliances.Player1, new Vector3(-6, 0, 9));
-            new IncreaseStatsAbility { Caster = lord, ExtraData = lord.Data.Ability.ExtraData }.Cast(lord);
-            p.Do("wait 1");
-            Assert.Equal(55f, rage.Damage);
-            Assert.Equal(1.2f * 40, ally.Damage, 3);
-            rage.Post(Events.UnitAbilityAttack, new AbilityAttackData { Attacker = rage, Defender = rage, Damage = 250 });
-            p.Do("wait 1");
-            Assert.Equal(1.5f * 55, rage.Damage, 3);
-            Assert.False(p.Failed, p.Log);
-        }
-        finally { CultureInfo.CurrentCulture = culture; }
+        using var locale = new CommaLocale();
+        var p = Placing();
+        var deck = PlayerInfos.Instance.MyDeck.AllDecks[PlayerInfos.Instance.MyDeck.SelectedDeck].AllCards;
+        int slot = deck.FindIndex(c => PlayerInfos.Instance.MyCards.RetCard(c.itemId).Level > 1);
+        EnergyManager.energyManager.CurValue = 10;
+        p.Do("wait 2", "click CardSlot" + slot, MatchTests.Tap(new Vector3(0, 0, -9)));
+        var mine = SpawnManager.Instance.SoldiersSpawned.Single().GetComponent<Unit>();
+        var card = PlayerInfos.Instance.AllCards.RetCard(mine.Data.Id.ToString());
+        float Num(string key) => float.Parse(card.DataValue(key), CultureInfo.InvariantCulture);
+        Assert.Equal((Num("Speed"), Num("Range")), (mine.Data.MovementSpeed, mine.Data.AttackRange));
+        Assert.Equal(Mathf.Round(Num("Health") * Mathf.Pow(1.1f, mine.GetComponent<AiSpawnController>().Level - 1)), mine.Data.Health);
+        var rage = Put("Berserker", Alliances.Player1, new Vector3(6, 0, 10));
+        rage.Post(Events.UnitAbilityAttack, new AbilityAttackData { Attacker = rage, Defender = rage, Damage = 100 });
+        var lord = Put("Warlord", Alliances.Player1, new Vector3(-6, 0, 10)); var ally = Put("Knight", Alliances.Player1, new Vector3(-6, 0, 9));
+        new IncreaseStatsAbility { Caster = lord, ExtraData = lord.Data.Ability.ExtraData }.Cast(lord);
+        p.Do("wait 1");
+        Assert.Equal(55f, rage.Damage);
+        Assert.Equal(1.2f * 40, ally.Damage, 3);
+        rage.Post(Events.UnitAbilityAttack, new AbilityAttackData { Attacker = rage, Defender = rage, Damage = 250 });
+        p.Do("wait 1");
+        Assert.Equal(1.5f * 55, rage.Damage, 3);
+        Assert.False(p.Failed, p.Log);
     }
 
     [Fact]
@@ -272,6 +275,7 @@ public class BattleTests
     [Fact]
     public void SummonsUnparkPooledMinionsAndADeathShowsItsEffectAndPowerLost()
     {
+        using var locale = new CommaLocale();
         var p = new Play(() => Timer.battleStarted = false);
         p.Do("wait 8", "click deckMenu_Btn", "wait 1", "click Card - Golem", "click use_Btn", "wait 0.5", "click Card - Knight", "click battleMenu_Btn", "click Battle_Btn", "wait 16");
         Assert.Equal(20, Object.FindObjectsOfType<Minion>(true).Count(m => !m.gameObject.activeSelf));
@@ -282,6 +286,7 @@ public class BattleTests
         int level = necro.GetComponent<AiSpawnController>().Level;
         Assert.Equal(Mathf.Round(120 * Mathf.Pow(1.1f, level)), sk.Health);
         Assert.Equal(Mathf.Round(15 * Mathf.Pow(1.1f, level)), sk.Data.Attack.Damage);
+        Assert.Equal(3.5f, sk.Data.MovementSpeed);
         Assert.Equal(level, sk.GetComponent<AiSpawnController>().Level);
         Assert.Contains(sk.gameObject, SpawnManager.Instance.SoldiersSpawned);
         KillAll(new[] { sk.gameObject, golem.gameObject });
