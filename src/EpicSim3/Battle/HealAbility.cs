@@ -38,7 +38,7 @@ namespace EpicSim3.Battle
         public bool CanBeCast(Unit target)
         {
             // True as soon as at least one unit in the radius can be healed.
-            bool degueulasse = false;
+            bool anyHealable = false;
             raycastForTargets(target, out _raycastTargets);
 
             for (int i = 0; i < _raycastTargets; i++)
@@ -51,10 +51,10 @@ namespace EpicSim3.Battle
                 if (unit == null)
                     continue;
 
-                degueulasse |= canBeHealed(unit);
+                anyHealable |= canBeHealed(unit);
             }
 
-            return degueulasse;
+            return anyHealable;
         }
 
         public bool Cast(Unit target)

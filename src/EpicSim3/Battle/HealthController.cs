@@ -118,14 +118,14 @@ namespace EpicSim3.Battle
         void takeDamage(float damage, bool selfInflicted=false)
         {
             // Ignore attacks on invulnerable targets
-            float damage2 = damage * (100.0f - _unit.Defense) / 100;
-            if (damage2 < 0)
+            float reducedDamage = damage * (100.0f - _unit.Defense) / 100;
+            if (reducedDamage < 0)
             {
                 return;
             }
 
             // Clamped to [0, max]; the upper bound also trims any overheal whenever damage lands.
-            Health = Mathf.Clamp(Health - damage2, 0, _unit.Data.Health);
+            Health = Mathf.Clamp(Health - reducedDamage, 0, _unit.Data.Health);
 
             // Online, the client that applies the damage sends the new value to the others, which
             // take it through newHealth.

@@ -216,7 +216,7 @@ namespace EpicSim3.Battle
                     RPCManager.Instance.AddCall(minion.gameObject.name, "AssignLevel", newMess, "All");
 
                     // Alliance 0 maps to player 1, every other value to player 2.
-                    if ((int) minionData.Owner.Data.Alliance == 0) {
+                    if (minionData.Owner.Data.Alliance == Alliances.Player1) {
                         newMess = new MessageValues();
                         RPCManager.Instance.AddCall(minion.gameObject.name, "AssignItToPlayer1", newMess, "All");
                     } else {

@@ -58,8 +58,7 @@ namespace EpicSim3.Battle.Ai
 
                 for (int i = 0; i < targetCount; i++)
                 {
-                    var ownerColliderGo = colliders[i].gameObject;
-                    var unit            = ownerColliderGo.GetComponent<Unit>();
+                    var unit = colliders[i].gameObject.GetComponent<Unit>();
                     if (unit != null)
                         this.Post(AttackMessage, attacker, unit);
                 }

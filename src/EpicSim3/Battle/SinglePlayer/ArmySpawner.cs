@@ -335,11 +335,7 @@ namespace EpicSim3.Battle.SinglePlayer
             List<string> SpawnIds = new List<string>();
             List<int> SpawnLevel = new List<int>();
             // Waits until an army layout has been chosen and card data is set.
-            yield return new WaitUntil(() =>
-            {
-                var wait = true;
-                return Loaded == wait;
-            });
+            yield return new WaitUntil(() => Loaded);
             if (!isTutorialBattle)
             {
                 // Only a normal battle starts the shared match timer on all clients.
@@ -405,8 +401,7 @@ namespace EpicSim3.Battle.SinglePlayer
                         }
                         else
                         {
-                            var loadedScale = card.ResourceObject.transform.localScale;
-                            scale = loadedScale.x;
+                            scale = card.ResourceObject.transform.localScale.x;
                         }
                         //our editor name for troop
                         string editorname = cardData.ResourceObject + "Editor" + SpawnManager.Instance.SoldiersSpawnedEnemy.Count;
@@ -542,9 +537,8 @@ namespace EpicSim3.Battle.SinglePlayer
                     {
                         // Without PlayerInfos the troop is spawned locally, with no network call,
                         // and walked to its position by NavMesh.
-                        GameObject itemToSpawn = cardData.ResourceObject;
                         var goToSpawn =
-                            Object.Instantiate(itemToSpawn, TroopSpawnPoint, Quaternion.identity);
+                            Object.Instantiate(cardData.ResourceObject, TroopSpawnPoint, Quaternion.identity);
                         var spawnedUnit = goToSpawn.GetComponent<NavMeshAgent>();
                         // Warp puts the agent on the NavMesh at the spawn point before a
                         // destination is set.

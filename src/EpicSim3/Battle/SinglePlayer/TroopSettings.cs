@@ -35,8 +35,7 @@ namespace EpicSim3.Battle.SinglePlayer
             var serializer = new XmlSerializer(typeof(TroopSettings));
             using (FileStream reader = new FileStream(path, FileMode.Open))
             {
-                TroopSettings troopSettings = new TroopSettings();
-                troopSettings = serializer.Deserialize(reader) as TroopSettings;
+                TroopSettings troopSettings = serializer.Deserialize(reader) as TroopSettings;
                 reader.Close();
                 return troopSettings;
             }
