@@ -35,8 +35,7 @@ public class AiSpawnController : Photon.MonoBehaviour {
         _navAgent = GetComponent<NavMeshAgent>();
         if(GetComponent<PhotonAnimatorView>())
         {
-            List<PhotonAnimatorView.SynchronizedParameter> Params = new List<PhotonAnimatorView.SynchronizedParameter>();
-            Params = GetComponent<PhotonAnimatorView>().GetSynchronizedParameters();
+            List<PhotonAnimatorView.SynchronizedParameter> Params = GetComponent<PhotonAnimatorView>().GetSynchronizedParameters();
         }
     }
 	

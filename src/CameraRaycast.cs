@@ -68,36 +68,36 @@ public class CameraRaycast : MonoBehaviour
         RaycastHit hit, hit1 = new RaycastHit(), hit2 = new RaycastHit(), hit3 = new RaycastHit(), hit4 = new RaycastHit();
 
         var rayHit = 0;
-        // Despite the name, this mask makes the casts hit only layer 8.
-        var maskToIgnore = 1 << 8;
+        // The casts hit only layer 8.
+        var gridMask = 1 << 8;
 
         // The centre ray and four corner linecasts must all land on "Grid" objects not named
         // "Grid2"; only all five give rayHit 5.
-        if (Physics.Raycast(ray, out hit, 100, maskToIgnore) && hit.collider.tag == "Grid" && hit.collider.gameObject.name != "Grid2")
+        if (Physics.Raycast(ray, out hit, 100, gridMask) && hit.collider.tag == "Grid" && hit.collider.gameObject.name != "Grid2")
         {
             rayHit++;
             
             // The corner points sit 0.1 below the hit so the line passes into the grid surface and
             // hits it.
-            if (Physics.Linecast(transform.position, hit.point + new Vector3(size, -0.1f, size), out hit1, maskToIgnore) &&
+            if (Physics.Linecast(transform.position, hit.point + new Vector3(size, -0.1f, size), out hit1, gridMask) &&
                 hit1.collider.tag == "Grid" && hit1.collider.gameObject.name != "Grid2")
             {
                 rayHit++;
             }
 
-            if (Physics.Linecast(transform.position, hit.point + new Vector3(size, -0.1f, -size), out hit2, maskToIgnore) &&
+            if (Physics.Linecast(transform.position, hit.point + new Vector3(size, -0.1f, -size), out hit2, gridMask) &&
                 hit2.collider.tag == "Grid" && hit2.collider.gameObject.name != "Grid2")
             {
                 rayHit++;
             }
 
-            if (Physics.Linecast(transform.position, hit.point + new Vector3(-size, -0.1f, size), out hit3, maskToIgnore) &&
+            if (Physics.Linecast(transform.position, hit.point + new Vector3(-size, -0.1f, size), out hit3, gridMask) &&
                 hit3.collider.tag == "Grid" && hit3.collider.gameObject.name != "Grid2")
             {
                 rayHit++;
             }
 
-            if (Physics.Linecast(transform.position, hit.point + new Vector3(-size, -0.1f, -size), out hit4, maskToIgnore) &&
+            if (Physics.Linecast(transform.position, hit.point + new Vector3(-size, -0.1f, -size), out hit4, gridMask) &&
                 hit4.collider.tag == "Grid" && hit4.collider.gameObject.name != "Grid2")
             {
                 rayHit++;

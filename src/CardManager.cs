@@ -59,7 +59,7 @@ public class CardManager : MonoBehaviour
 
                 Card ThisDeckCard = PlayerInfos.Instance.MyDeck.AllDecks[PlayerInfos.Instance.MyDeck.SelectedDeck].AllCards[i];
 
-                Object obj = ThisDeckCard.ResourceObject;
+                GameObject obj = ThisDeckCard.ResourceObject;
                 // Cards without a resource object keep whatever sprite was just set, but their
                 // toggle, energy and soldier data stay untouched.
                 if (obj != null)
@@ -68,30 +68,30 @@ public class CardManager : MonoBehaviour
                     Cards[i].EnergyCountdown.enabled = false;
                     Cards[i].GetComponent<Toggle>().isOn = false;
 
-                    CardSoldier ThisCardManag = Cards[i];
+                    CardSoldier ThisCardSoldier = Cards[i];
 
                     // The toggle highlights the card image, which CardSoldier.Selected later uses
                     // as the selection marker.
                     Cards[i].GetComponent<Toggle>().targetGraphic = DeckUI.CardsImages[i];
                     DeckUI.CardsImages[i].raycastTarget = true;
 
-                    if (ThisCardManag != null)
+                    if (ThisCardSoldier != null)
                     {
-                        ThisCardManag.SoldierObj = obj as GameObject;
+                        ThisCardSoldier.SoldierObj = obj;
 
-                        if (ThisCardManag.SoldierObj.GetComponent<AiSpawnController>())
+                        if (ThisCardSoldier.SoldierObj.GetComponent<AiSpawnController>())
                         {
                             // Cost comes from card data with a default of "2". int.Parse throws if
                             // the stored value is not numeric.
-                            ThisCardManag.SoldierObj.GetComponent<AiSpawnController>().EnergyCost = int.Parse(ThisDeckCard.DataValue("Cost", "2"));
+                            ThisCardSoldier.SoldierObj.GetComponent<AiSpawnController>().EnergyCost = int.Parse(ThisDeckCard.DataValue("Cost", "2"));
                             Cards[i].EnergyText.text = ThisDeckCard.DataValue("Cost", "2");
 
-                            ThisCardManag.SoldierObj.GetComponent<AiSpawnController>().Level = PlayerInfos.Instance.MyCards.RetCard(ThisDeckCard.itemId).Level; 
+                            ThisCardSoldier.SoldierObj.GetComponent<AiSpawnController>().Level = PlayerInfos.Instance.MyCards.RetCard(ThisDeckCard.itemId).Level; 
                             My_General.GeneralCalls.ActivateItem(Cards[i].EnergyHolder);
                         }
 
-                        ThisCardManag.CardLevel = PlayerInfos.Instance.MyCards.RetCard(ThisDeckCard.itemId).Level;
-                        ThisCardManag.ItemId = ThisDeckCard.itemId;
+                        ThisCardSoldier.CardLevel = PlayerInfos.Instance.MyCards.RetCard(ThisDeckCard.itemId).Level;
+                        ThisCardSoldier.ItemId = ThisDeckCard.itemId;
                     }
                 }
             }
@@ -110,10 +110,10 @@ public class CardManager : MonoBehaviour
 
             // Reads CardSoldier from the image object rather than from Cards[i], so the soldier is
             // cleared only when the image carries that component.
-            CardSoldier ThisCardManag = DeckUI.CardsImages[i].GetComponent<CardSoldier>();
-            if (ThisCardManag != null)
+            CardSoldier ThisCardSoldier = DeckUI.CardsImages[i].GetComponent<CardSoldier>();
+            if (ThisCardSoldier != null)
             {
-                ThisCardManag.SoldierObj = null;
+                ThisCardSoldier.SoldierObj = null;
             }
         }
     }

@@ -233,7 +233,6 @@ public class NetworkCalls : Photon.MonoBehaviour
                 if (Found)
                 {
                     var customRoomPropertiesInLobby = new[] {"Arena_Trophy", "IsOpen"};
-                    var trophy = PlayerInfos.Instance.MyStats.TrophyPoints.ToString();
                     var customRoomProperties = new Hashtable {{"Arena_Trophy", FoundTrophy}, {"IsOpen", "1"}};
                     var isOpen = true;
                     var isVisible = true;

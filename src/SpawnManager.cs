@@ -118,7 +118,7 @@ public class SpawnManager : MonoBehaviour
 
 
 
-        Vector3 gotToPosition = Vector3.zero;
+        Vector3 spawnPosition = Vector3.zero;
 
         bool gotPath = false;
         float shortLength = 100;
@@ -134,7 +134,7 @@ public class SpawnManager : MonoBehaviour
                 if (curLength <= shortLength)
                 {
                     shortLength = curLength;
-                    gotToPosition = curPos.transform.position;
+                    spawnPosition = curPos.transform.position;
                     gotPath = true;
                 }
             }
@@ -142,7 +142,7 @@ public class SpawnManager : MonoBehaviour
             {
                 if (!gotPath && ArenaOptions.Instance.Player1Spawners.Count > 0)
                 {
-                    gotToPosition = GeneralCalls.RandomFromList(ArenaOptions.Instance.Player1Spawners).position;
+                    spawnPosition = GeneralCalls.RandomFromList(ArenaOptions.Instance.Player1Spawners).position;
                     gotPath = true;
                 }
             }
@@ -182,7 +182,7 @@ public class SpawnManager : MonoBehaviour
         AddCurSpawn();
 
         string id = SpawnManager.Instance.SelectedSoldier.name + (NetworkMethods.MyNetId() + "" + SpawnManager.Instance.SoldiersSpawned.Count);
-        GameObject NewSpawn = NetworkInstantiate.Instance.InstantiateAtNet("Final Prefabs/" + SpawnManager.Instance.SelectedSoldier.name, gotToPosition, InRot, id, baseScale);
+        GameObject NewSpawn = NetworkInstantiate.Instance.InstantiateAtNet("Final Prefabs/" + SpawnManager.Instance.SelectedSoldier.name, spawnPosition, InRot, id, baseScale);
         values = new MessageValues();
         values.Integers.Add(SpawnManager.Instance.SelectedSoldier.GetComponent<AiSpawnController>().Level);
         RPCManager.Instance.AddCall(NewSpawn.name, "AssignLevel", values, "AllB");

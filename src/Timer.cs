@@ -205,13 +205,13 @@ public class Timer : Photon.MonoBehaviour
             Debug.Log("MasterSwitched to " + newMaster.NickName);
         if (newMaster.IsLocal && battleStarted)
         {
-            CallValues LeaveTheRoom = new CallValues
+            CallValues sendCallValues = new CallValues
             {
                 ID = "Ready",
                 values = new MessageValues()
             };
 
-            MainCallManager.Instance.CallTheMethod(LeaveTheRoom);
+            MainCallManager.Instance.CallTheMethod(sendCallValues);
 
             List<EpicSim3.Battle.Unit> AliveUnits = FindObjectsOfType<EpicSim3.Battle.Unit>().ToList();
 

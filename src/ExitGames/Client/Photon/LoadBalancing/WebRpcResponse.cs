@@ -15,7 +15,7 @@ namespace ExitGames.Client.Photon.LoadBalancing
 
             // optional value
             response.Parameters.TryGetValue(ParameterCode.WebRpcReturnCode, out valueOut);
-            this.ReturnCode = valueOut != null ? (byte)valueOut : (int)-1;
+            this.ReturnCode = valueOut != null ? (byte)valueOut : -1;
 
             // optional value
             response.Parameters.TryGetValue(ParameterCode.WebRpcParameters, out valueOut);
