@@ -157,9 +157,8 @@ public class CratesManager:MonoBehaviour {
 					Ui_Manager.Instance.RefreshChests ();
 					My_General.CallValues sendValues = new My_General.CallValues ();
 					sendValues.ID = "RefreshChest";
-					My_General.CallValues sendCallValues = sendValues;
-					sendCallValues.values.Integers.Add (PlayerInfos.Instance.MyStats.MyCrates [CratePlace].placeId);
-					My_General.MainCallManager.Instance.CallTheMethod (sendCallValues);
+					sendValues.values.Integers.Add (PlayerInfos.Instance.MyStats.MyCrates [CratePlace].placeId);
+					My_General.MainCallManager.Instance.CallTheMethod (sendValues);
 
 
 					for (int i = 0; i < PlayerInfos.Instance.MyStats.MyCrates.Count; i++)
@@ -169,9 +168,8 @@ public class CratesManager:MonoBehaviour {
 
 							sendValues = new My_General.CallValues ();
 							sendValues.ID = "RefreshChest";
-							sendCallValues = sendValues;
-							sendCallValues.values.Integers.Add (PlayerInfos.Instance.MyStats.MyCrates [i].placeId);
-							My_General.MainCallManager.Instance.CallTheMethod (sendCallValues);
+							sendValues.values.Integers.Add (PlayerInfos.Instance.MyStats.MyCrates [i].placeId);
+							My_General.MainCallManager.Instance.CallTheMethod (sendValues);
 						}
 					}
 				}
@@ -194,8 +192,7 @@ public class CratesManager:MonoBehaviour {
 
 				My_General.CallValues sendValues = new My_General.CallValues ();
 				sendValues.ID = "ActivateSecLoading";
-				My_General.CallValues sendCallValues = sendValues;
-				My_General.MainCallManager.Instance.CallTheMethod (sendCallValues);	
+				My_General.MainCallManager.Instance.CallTheMethod (sendValues);	
 
 				My_General.MessageValues sendMValues = new My_General.MessageValues ();
 				My_Playfab.PlayfabManager.Instance.AddCall ("GetTime", My_General.PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendMValues, true, false);
@@ -212,8 +209,7 @@ public class CratesManager:MonoBehaviour {
 				}
 				My_General.CallValues sendValues = new My_General.CallValues ();
 				sendValues.ID = "ActivateSecLoading";
-				My_General.CallValues sendCallValues = sendValues;
-				My_General.MainCallManager.Instance.CallTheMethod (sendCallValues);
+				My_General.MainCallManager.Instance.CallTheMethod (sendValues);
 				PlayerInfos.Instance.RemoveGems (Values.values.Integers [0]);
 				My_General.MessageValues mValues = new My_General.MessageValues ();
 				mValues.Strings.Add (CrateInstanceId);
@@ -242,16 +238,14 @@ public class CratesManager:MonoBehaviour {
 		Ui_Manager.Instance.RefreshChests ();
 		My_General.CallValues sendValues = new My_General.CallValues ();
 		sendValues.ID = "RefreshChest";
-		My_General.CallValues sendCallValues = sendValues;
-		sendCallValues.values.Integers.Add (id);
-		My_General.MainCallManager.Instance.CallTheMethod (sendCallValues);
+		sendValues.values.Integers.Add (id);
+		My_General.MainCallManager.Instance.CallTheMethod (sendValues);
 		for(int i = 0; i < PlayerInfos.Instance.MyStats.MyCrates.Count; i++)
 		{
 			sendValues = new My_General.CallValues ();
 			sendValues.ID = "RefreshChest";
-			sendCallValues = sendValues;
-			sendCallValues.values.Integers.Add (PlayerInfos.Instance.MyStats.MyCrates [i].placeId);
-			My_General.MainCallManager.Instance.CallTheMethod (sendCallValues);
+			sendValues.values.Integers.Add (PlayerInfos.Instance.MyStats.MyCrates [i].placeId);
+			My_General.MainCallManager.Instance.CallTheMethod (sendValues);
 		}
 		yield return new WaitForSeconds (0.5f);
 		My_Playfab.PlayfabManager.Instance.AddCall ("UnlockContainerInstance", My_General.PlayfabEnums.PlayfabCallTypes.PlayfabCalls, Values, true, false);
@@ -281,7 +275,7 @@ public class CratesManager:MonoBehaviour {
 				TimeRemaining = curEndReleaseTime - PlayerInfos.Instance.GetCurrentTime();
 				if (!canGetCrownChest)
 				{
-					crownBar_Img.fillAmount = (float)(0 / PlayerInfos.Instance.MyGeneralStats.RetValueNum("CrownsLimit", 10));
+					crownBar_Img.fillAmount = 0 / PlayerInfos.Instance.MyGeneralStats.RetValueNum("CrownsLimit", 10);
 					crown_Txt.text = Mathf.Abs (TimeRemaining.Hours).ToString("00") + ":" + Mathf.Abs (TimeRemaining.Minutes).ToString("00") + ":" + Mathf.Abs (TimeRemaining.Seconds).ToString("00");
 				}
 				else

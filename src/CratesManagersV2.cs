@@ -84,9 +84,8 @@ public class CratesManagersV2:MonoBehaviour{
 			});
 			My_General.CallValues sendValues = new My_General.CallValues ();
 			sendValues.ID = "RefreshChest";
-			My_General.CallValues sendCallValues = sendValues;
-			sendCallValues.values.Integers.Add (CratePlace);
-			My_General.MainCallManager.Instance.CallTheMethod (sendCallValues);
+			sendValues.values.Integers.Add (CratePlace);
+			My_General.MainCallManager.Instance.CallTheMethod (sendValues);
 		}
 		My_General.MessageValues Values = new My_General.MessageValues ();
 		My_Playfab.PlayfabManager.Instance.AddCall ("DeactivateSecLoading", My_General.PlayfabEnums.PlayfabCallTypes.DeactivateSecLoading, Values, false, true);

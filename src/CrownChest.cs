@@ -152,8 +152,7 @@ public class CrownChest:MonoBehaviour {
 			AssignCurCards ();
 			My_General.CallValues sendValues = new My_General.CallValues ();
 			sendValues.ID = "ActivateSecLoading";
-			My_General.CallValues sendCallValues = sendValues;
-			My_General.MainCallManager.Instance.CallTheMethod (sendCallValues);
+			My_General.MainCallManager.Instance.CallTheMethod (sendValues);
 			SendTimeCrownChest = true;
 			My_General.MessageValues sendMValues = new My_General.MessageValues();
 			My_Playfab.PlayfabManager.Instance.AddCall ("GetTime", My_General.PlayfabEnums.PlayfabCallTypes.PlayfabCalls, sendMValues, true, false);

@@ -145,7 +145,7 @@ public class InventoryManager : MonoBehaviour {
 
         for (int a = 0; a < PlayerInfos.Instance.MyDeck.AllDecks.Count; a++)
         {
-            for (int d = (int)DeckSlotsUnlocked(); d < PlayerInfos.Instance.MyDeck.AllDecks[a].AllCards.Count; d--, d++)
+            for (int d = DeckSlotsUnlocked(); d < PlayerInfos.Instance.MyDeck.AllDecks[a].AllCards.Count; d--, d++)
             {
                 PlayerInfos.Instance.MyDeck.AllDecks[a].AllCards.RemoveAt(d);
             }

@@ -209,9 +209,7 @@ public partial class PlayerInfos : MonoBehaviour {
 
 	public TimeSpan GetTimeRemaining(DateTime timeStart, int hoursToUnlock) {
 		DateTime finished = timeStart + new TimeSpan(0, hoursToUnlock, 0, 0);
-		TimeSpan timeLeft = finished - GetCurrentTime();
-
-		return timeLeft;
+		return finished - GetCurrentTime();
 	}
 
 
@@ -811,7 +809,7 @@ public partial class PlayerInfos : MonoBehaviour {
 			InventoryManager.Instance.ReCheckDecks();
 		}
 		Ui_Manager.Instance.SetExpText(MyStats.Exps + "/" + MyStats.RetExpMax());
-		Ui_Manager.Instance.topMenu_Gui.expBarTop_img.fillAmount = (float)((float)MyStats.Exps * 1.0f / (float)MyStats.RetExpMax());
+		Ui_Manager.Instance.topMenu_Gui.expBarTop_img.fillAmount = MyStats.Exps * 1.0f / MyStats.RetExpMax();
 		Ui_Manager.Instance.SetLevelText(MyStats.RetLevel().ToString());
 
 

@@ -163,12 +163,12 @@ public class PlayerInfosCalls : MonoBehaviour
         if (!PlayerInfos.Instance.CompletedTutorial)
         {
             //start tutorial
-            My_General.CallValues zz = new My_General.CallValues
+            My_General.CallValues callValues = new My_General.CallValues
             {
                 ID = "MakeTutorialRoom"
             };
             // New players go to the tutorial room and the loading bar is never set to 100 here.
-            My_General.MainCallManager.Instance.CallTheMethod(zz);
+            My_General.MainCallManager.Instance.CallTheMethod(callValues);
         }
         else
         {

@@ -59,14 +59,12 @@ public class PlayerStats : ScriptableObject
 
     public float RetExpPercent()
     {
-        float Level_Exp_To_Next = Exps / (RetExpMax() * 1.0f);
-        return Level_Exp_To_Next;
+        return Exps / (RetExpMax() * 1.0f);
     }
 
     public float RetExpMax()
     {
-        int currentLevel = RetLevel();
-        return RetExpMax(currentLevel);
+        return RetExpMax(RetLevel());
     }
 
     public float RetExpMax(int Level)

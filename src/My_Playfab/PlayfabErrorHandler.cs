@@ -41,12 +41,10 @@ namespace My_Playfab
 
                     string CallName = PlayfabManager.Instance.CallsName[0];
                    
-                    string Error = error.ErrorMessage.ToString();
-                    
                     if (CallName == "UpdateDisplayName")
                     {
                         CallValues callValues = new CallValues { ID = "UpdateNicknameError" };
-                        callValues.values.Strings.Add(error.ErrorMessage.ToString());
+                        callValues.values.Strings.Add(error.ErrorMessage);
                         MainCallManager.Instance.CallTheMethod(callValues);
                     }
 

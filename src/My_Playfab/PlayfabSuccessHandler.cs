@@ -277,13 +277,13 @@ namespace My_Playfab
             // Only the Unity editor logs the result; player builds skip it.
             if (Application.isEditor)
                 Debug.Log(result.ResultItemId);
-            MessageValues mV = new MessageValues();
+            MessageValues values = new MessageValues();
             // The item id goes in as the first entry of Strings, so whatever handles the queued
             // call reads it from there.
-            mV.Strings.Add(result.ResultItemId);
+            values.Strings.Add(result.ResultItemId);
 
             // The two true flags pass straight to AddCall, and their meaning is set there.
-            PlayfabManager.Instance.AddCall("GetTime", My_General.PlayfabEnums.PlayfabCallTypes.PlayfabCalls, mV, true, true);
+            PlayfabManager.Instance.AddCall("GetTime", My_General.PlayfabEnums.PlayfabCallTypes.PlayfabCalls, values, true, true);
             // The queued GetTime call is added before the wait is cleared, so the follow-up
             // already exists once the request stops waiting.
             PlayfabErrorHandler.Instance.StopWaiting("EvaluateRandomResultTable");
