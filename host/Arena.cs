@@ -81,7 +81,7 @@ public static partial class Scenes
         var ui = Ui_Manager.Instance;
         if (ui != null)
             foreach (var img in ui.inGameDeck_Gui.CardsImages) cardm.Cards.Add(img.transform.parent.GetComponent<CardSoldier>());
-        Prefabs.SetPools(Known_<MinionManager>(), Known_<ProjectileManager>());
+        Prefabs.SetPools(FirstKnown<MinionManager>(), FirstKnown<ProjectileManager>());
 
         var spawner = am.SingleArmy;
         Set(spawner, "troopSpawnPoint", am.AllArenas[0].Player2Spawners[0]);
@@ -90,11 +90,11 @@ public static partial class Scenes
         Set(spawner, "armyXmls", Resources.LoadAll<TextAsset>("Armies"));
         Tutorial();
         foreach (var c in Known.ToList()) { ShareGuis(c); Fill(c); }
-        Trees.Bind(Known_<AiManager>().GetComponent<NodeCanvas.Framework.GlobalBlackboard>());
+        Trees.Bind(FirstKnown<AiManager>().GetComponent<NodeCanvas.Framework.GlobalBlackboard>());
         Activate();
     }
 
-    static void Set(object o, string field, object v) => Prefabs.Scenes_Set(o, field, v);
+    static void Set(object o, string field, object v) => Prefabs.SetField(o, field, v);
 
     // One arena: a field turned toward the player, the placement grid (layer 8, tag Grid) on the player's half,
     // the area marker shown during placement, and the spawn points of both sides.

@@ -69,7 +69,7 @@ public static class Parts
         foreach (var t in new[] { "Idle2", "Idle3" }) anim.AddParameter(t, AnimatorControllerParameterType.Trigger);
         anim.AddParameter("IdleId", AnimatorControllerParameterType.Float);
         var idle = ScriptableObject.CreateInstance<IdleMovementController>();
-        Prefabs.Scenes_Set(idle, "triggerNames", new List<string> { "Idle2", "Idle3" });
+        Prefabs.SetField(idle, "triggerNames", new List<string> { "Idle2", "Idle3" });
         anim.AddBehaviour(idle);
         var rid = ScriptableObject.CreateInstance<RandomId>();
         rid.ValueChanging = "IdleId"; rid.FirstTimeLimits = new Vector2(0, 1); rid.Limits = new Vector2(0, 3);

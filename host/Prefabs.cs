@@ -61,12 +61,12 @@ public static class Prefabs
     public static void SetPools(EpicSim3.Battle.MinionManager mm, EpicSim3.Battle.ProjectileManager pm)
     {
         if (mm != null)
-            Scenes_Set(mm, "_minionMap", minions.Select(m => new MinionManager.MinionPrefabWithId { Id = m.GetComponent<Unit>().Data?.Id ?? 0, Prefab = m }).ToArray());
+            SetField(mm, "_minionMap", minions.Select(m => new MinionManager.MinionPrefabWithId { Id = m.GetComponent<Unit>().Data?.Id ?? 0, Prefab = m }).ToArray());
         if (pm != null)
-            Scenes_Set(pm, "_projectileMap", projectiles.Select(p => new ProjectileManager.TypedProjectilePrefab { Type = (ProjectileTypes)int.Parse(p.name.Substring(10)), Prefab = p }).ToArray());
+            SetField(pm, "_projectileMap", projectiles.Select(p => new ProjectileManager.TypedProjectilePrefab { Type = (ProjectileTypes)int.Parse(p.name.Substring(10)), Prefab = p }).ToArray());
     }
 
-    public static void Scenes_Set(object o, string f, object v)
+    public static void SetField(object o, string f, object v)
     {
         for (var t = o.GetType(); t != null; t = t.BaseType)
         {
@@ -78,7 +78,7 @@ public static class Prefabs
     static GameObject Projectile(string type)
     {
         var g = New("Projectile" + type, typeof(MeshRenderer), typeof(PhotonView), typeof(TravelingProjectile));
-        Scenes_Set(g.GetComponent<TravelingProjectile>(), "renderer", g.GetComponent<MeshRenderer>());
+        SetField(g.GetComponent<TravelingProjectile>(), "renderer", g.GetComponent<MeshRenderer>());
         return g;
     }
 
@@ -99,7 +99,7 @@ public static class Prefabs
             Attack = new AttackData { Range = F(c, "Range", 1), Damage = F(c, "Damage", 10), Delay = F(c, "Delay", 1), IsAoe = S(c, "isAoe") == "true", AoeRange = F(c, "AoeRange", 0), Projectile = new ProjectileData { Type = (ProjectileTypes)(int)F(c, "Projectile_Type", 0), Details = (ProjectileDetails)(int)F(c, "Projectile_Details", 0), TravelSpeed = F(c, "Projectile_TravelTime", 0) } },
             Ability = new AbilityData(), Feats = new List<FeatData>(),
         };
-        Scenes_Set(unit, "_data", data);
+        SetField(unit, "_data", data);
         unit.Data = data;
         g.GetComponent<Rigidbody>().drag = 4;
         var agent = g.GetComponent<NavMeshAgent>(); agent.speed = data.MovementSpeed; agent.stoppingDistance = data.Attack.Range;

@@ -218,9 +218,9 @@ public static partial class Scenes
             s.timeToOpen_Txt = Txt("timeToOpen_Txt", st); s.info_Txt = Txt("info_Txt", st);
             bt.onClick.AddPersistentListener(Add<CrateScript>(bt.gameObject), "Clicked");
         }
-        var cm = Known_<CratesManager>(); var crown = Btn("CrownChest_Btn", chests);
+        var cm = FirstKnown<CratesManager>(); var crown = Btn("CrownChest_Btn", chests);
         cm.crownBar_Img = Img("crownBar_Img", crown.transform); cm.crown_Txt = Txt("crown_Txt", crown.transform);
-        crown.onClick.AddPersistentListener(Known_<CrownChest>(), "AddCrownChest");
+        crown.onClick.AddPersistentListener(FirstKnown<CrownChest>(), "AddCrownChest");
         Sender(Btn("GiveRandomCrate_Btn", chests, "Give crate"), "GiveRandomCrate");
         var isl = Ui("Islands", page).transform;
         Sized(b.Islands, Arenas, "Island", isl);
@@ -305,7 +305,7 @@ public static partial class Scenes
         Sender(Btn("Link_Btn", link, "Link"), "LinkToDevice", Field("Link_Email", link), Field("Link_Password", link));
         ui.Windows = new List<GameObject> { reg.gameObject, link.gameObject, null, null, null, null, ui.battle_Gui.searchingUI_Tr.gameObject };
         ui.Windows.ForEach(w => w?.SetActive(false));
-        var calls = Known_<PlayfabCalls>();
+        var calls = FirstKnown<PlayfabCalls>();
         calls.RegisterButton = Opener("OpenRegister_Btn", canvas, "Register", 0);
         calls.LinkAccountButton = Opener("OpenLink_Btn", canvas, "Link account", 1);
     }

@@ -18,7 +18,7 @@ public static class Trees
         var d = g.GetComponent<Unit>().Data;
         var target = new BBParameter<Unit> { name = "target" };
         BTNode strike, wait;
-        if ((int)d.Attack.Projectile.Type != 0)
+        if (d.Attack.Projectile.Type != 0)
         {
             strike = new ActionNode(new SendDelayedMessageActionTask { delay = ShotDelay });
             wait = new ActionNode(new RangedDelayTask { TotalWaitTime = Mathf.Max(ShotDelay + 0.1f, d.Attack.Delay), waitTime = ShotDelay });

@@ -16,7 +16,7 @@ public static class Wire
 
     public static void Clear() { seen.Clear(); Known.Clear(); }
 
-    public static T Known_<T>() where T : Component => (T)Known.FirstOrDefault(k => k is T && k);
+    public static T FirstKnown<T>() where T : Component => (T)Known.FirstOrDefault(k => k is T && k);
 
     public static GameObject Go(string name, Transform parent = null, params Type[] comps)
     {
@@ -133,7 +133,6 @@ public static class Wire
 
     public static T[] Sized<T>(T[] arr, int n, string name, Transform under) where T : class
     {
-        var l = (arr ?? new T[0]).ToList();
-        return Sized(l, n, name, under).ToArray();
+        return Sized((arr ?? new T[0]).ToList(), n, name, under).ToArray();
     }
 }

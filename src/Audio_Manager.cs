@@ -56,8 +56,8 @@ public class Audio_Manager : MonoBehaviour
     {
         if (values.ID == "MusicUpdate")
         {
-            // Booleans[0] must hold a bool, or the cast throws.
-            canPlayMusic = (bool)values.values.Booleans[0];
+            // Booleans[0] must be present, or the index throws.
+            canPlayMusic = values.values.Booleans[0];
             PlayMenuMusic();
         }
     }

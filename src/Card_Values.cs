@@ -578,7 +578,7 @@ public class Card_Values
 
                     // Fill ratio for the progress bar, e.g. 6 owned of 10 needed gives 0.6; it can
                     // exceed 1 when more are owned than needed.
-                    return (float) tempCard.Ammount / (float) PlayerInfos.Instance.AmmountNeededFoLevelUp (tempLevelCounter);
+                    return (float) tempCard.Ammount / PlayerInfos.Instance.AmmountNeededFoLevelUp (tempLevelCounter);
                 }
             }
         }

@@ -169,8 +169,7 @@ public class Deck_Manager : MonoBehaviour {
         float startTweenDur = 0.0f;
         float addTweenDur = 0.4f;
         for (int i = 0, iMax = CardsBeingUsed.Count; i < iMax; ++i) {
-            float animDuration = startTweenDur;
-            CardsBeingUsed[i].SetCanvasGroup(animate, addTweenDur, animDuration);
+            CardsBeingUsed[i].SetCanvasGroup(animate, addTweenDur, startTweenDur);
             // Each deck card starts its fade 0.05 s after the previous one. With 8 cards, the last
             // starts at 0.35 s and ends at 0.75 s.
             startTweenDur += 0.05f;

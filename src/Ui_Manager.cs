@@ -549,7 +549,7 @@ public class Ui_Manager : MonoBehaviour
         }
         // This is the mean Cost of the selected deck, rounded to one decimal place. For example,
         // costs 3, 4, 4 and 5 give 4. An empty deck gives 0.
-        averageWertValue = (float)Math.Round((double)(averageWertValue / Mathf.Max(1, PlayerInfos.Instance.MyDeck.AllDecks[PlayerInfos.Instance.MyDeck.SelectedDeck].AllCards.Count)), 1);
+        averageWertValue = (float)Math.Round(averageWertValue / Mathf.Max(1, PlayerInfos.Instance.MyDeck.AllDecks[PlayerInfos.Instance.MyDeck.SelectedDeck].AllCards.Count), 1);
         deck_Gui.averageElixirCost_Txt.text = "Average Energy Cost: " + averageWertValue.ToString();
 
     }
@@ -586,13 +586,13 @@ public class Ui_Manager : MonoBehaviour
             // island i. Walking it from the end activates only the highest arena the player
             // qualifies for. For example, with "0,400,800,1100" and 900 trophies, only island 2 is
             // shown. Entries that do not parse are skipped.
-            string[] removeLastString = PlayerInfos.Instance.MyGeneralStats.RetValue("ArenaTrophies").Split(',');
+            string[] arenaTrophies = PlayerInfos.Instance.MyGeneralStats.RetValue("ArenaTrophies").Split(',');
 
             
-            for (int i = (removeLastString.Length - 1); i >= 0; i--)
+            for (int i = (arenaTrophies.Length - 1); i >= 0; i--)
             {
                 int trophiesNeeded = 0;
-                if (int.TryParse(removeLastString[i], out trophiesNeeded))
+                if (int.TryParse(arenaTrophies[i], out trophiesNeeded))
                 {
                     if (tempPlayerTrophies >= trophiesNeeded)
                     {
@@ -636,11 +636,11 @@ public class Ui_Manager : MonoBehaviour
             {
                 if (PlayerInfos.Instance.MyStats.MyCrates[i].TimeStartedUnlock != string.Empty)
                 {
-                    DateTime test;
-                    if (DateTime.TryParse(PlayerInfos.Instance.MyStats.MyCrates[i].TimeStartedUnlock, out test))
+                    DateTime startedUnlock;
+                    if (DateTime.TryParse(PlayerInfos.Instance.MyStats.MyCrates[i].TimeStartedUnlock, out startedUnlock))
                     {
 
-                        TimeSpan ts = PlayerInfos.Instance.GetTimeRemaining(test, PlayerInfos.Instance.MyStats.MyCrates[i].hoursNeedToUnlock);
+                        TimeSpan ts = PlayerInfos.Instance.GetTimeRemaining(startedUnlock, PlayerInfos.Instance.MyStats.MyCrates[i].hoursNeedToUnlock);
 
                         // Treats the chest as still counting down only while no component of the
                         // remaining time is negative. Once the time has passed, the components go
@@ -823,16 +823,16 @@ public class Ui_Manager : MonoBehaviour
         arenas_Gui.thisPanel.SetActive(false);
     }
     public void RefreshTrophies()
-    { string[] removeLastString = PlayerInfos.Instance.MyGeneralStats.RetValue("ArenaTrophies").Split(',');
+    { string[] arenaTrophies = PlayerInfos.Instance.MyGeneralStats.RetValue("ArenaTrophies").Split(',');
 
         
 
         // This assumes ArenaTrophies holds at least four entries. With fewer entries the indexing
         // throws.
-        SetArena1TrophiesText("+" + removeLastString[0]);
-        SetArena2TrophiesText("+" + removeLastString[1]);
-        SetArena3TrophiesText("+" + removeLastString[2]);
-        SetArena4TrophiesText("+" + removeLastString[3]);
+        SetArena1TrophiesText("+" + arenaTrophies[0]);
+        SetArena2TrophiesText("+" + arenaTrophies[1]);
+        SetArena3TrophiesText("+" + arenaTrophies[2]);
+        SetArena4TrophiesText("+" + arenaTrophies[3]);
     }
     public void SetArena1TrophiesText(string tempTrophies)
     {

@@ -41,11 +41,7 @@ public class BattleTests
         public void Dispose() => CultureInfo.CurrentCulture = was;
     }
 
-    static Play Placing()
-    {
-        var p = MatchTests.Search(new List<(string, float)>());
-        return p;
-    }
+    static Play Placing() => MatchTests.Search(new List<(string, float)>());
 
     [Fact]
     public void TheHandEnergyAndPlacingATroop()

@@ -6,7 +6,7 @@ using PlayFab;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using T = My_General.PlayfabEnums.PlayfabCallTypes;
+using CallType = My_General.PlayfabEnums.PlayfabCallTypes;
 
 public class BootTests
 {
@@ -65,10 +65,10 @@ public class BootTests
     public void ConnectAndHidingTheLoadingStayLast()
     {
         var q = Queue(); var v = new MessageValues();
-        q.AddCall("ConnectAtNet", T.ConnectNet, v, true);
-        q.AddCall("DeactivateSecLoading", T.DeactivateSecLoading, v);
-        q.AddCall("GetTime", T.PlayfabCalls, v);
-        q.AddCall("SetLoadingSlider", T.LoadingMessage, v);
+        q.AddCall("ConnectAtNet", CallType.ConnectNet, v, true);
+        q.AddCall("DeactivateSecLoading", CallType.DeactivateSecLoading, v);
+        q.AddCall("GetTime", CallType.PlayfabCalls, v);
+        q.AddCall("SetLoadingSlider", CallType.LoadingMessage, v);
         Assert.Equal(new[] { "GetTime", "SetLoadingSlider", "ConnectAtNet", "DeactivateSecLoading" }, q.CallsName);
     }
 
@@ -76,12 +76,12 @@ public class BootTests
     public void UniqueCallsAndLoadingStepsAreDeduped()
     {
         var q = Queue(); MessageValues a = new MessageValues(), b = new MessageValues();
-        q.AddCall("GetUserData", T.PlayfabCalls, a, true);
-        q.AddCall("GetTime", T.PlayfabCalls, a);
-        q.AddCall("GetTime", T.PlayfabCalls, a);
-        q.AddCall("GetUserData", T.PlayfabCalls, b, true);
-        q.AddCall("SetLoadingSlider", T.LoadingMessage, a);
-        q.AddCall("SetLoadingSlider", T.LoadingMessage, b);
+        q.AddCall("GetUserData", CallType.PlayfabCalls, a, true);
+        q.AddCall("GetTime", CallType.PlayfabCalls, a);
+        q.AddCall("GetTime", CallType.PlayfabCalls, a);
+        q.AddCall("GetUserData", CallType.PlayfabCalls, b, true);
+        q.AddCall("SetLoadingSlider", CallType.LoadingMessage, a);
+        q.AddCall("SetLoadingSlider", CallType.LoadingMessage, b);
         Assert.Equal(new[] { "GetTime", "GetTime", "GetUserData", "SetLoadingSlider" }, q.CallsName);
         Assert.Same(b, q.CallsValues[2]);
         Assert.Same(b, q.CallsValues[3]);
@@ -96,8 +96,8 @@ public class BootTests
         MainCallManager.OnCallMethod += rec;
         try
         {
-            q.AddCall("LoadScene", T.LoadScene, new MessageValues { Integers = { 5 } });
-            q.AddCall("SetLoadingSlider", T.LoadingMessage, new MessageValues { Integers = { 50 } });
+            q.AddCall("LoadScene", CallType.LoadScene, new MessageValues { Integers = { 5 } });
+            q.AddCall("SetLoadingSlider", CallType.LoadingMessage, new MessageValues { Integers = { 50 } });
             Engine.Run(1);
         }
         finally { MainCallManager.OnCallMethod -= rec; }

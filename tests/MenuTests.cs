@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The menu pages (issue 5): one test a job through host/, then the deck and level-up rules.
+// The menu pages: one test a job through host/, then the deck and level-up rules.
 public class MenuTests
 {
     static Play Boot() { var p = new Play(); p.Do("wait 4"); return p; }

@@ -2,12 +2,12 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Account = PlayFab.StandIn;
+using PlayFab;
 
 public class ShopTests
 {
     static Play Boot() { var p = new Play(); p.Do("wait 4"); return p; }
-    static Account.Player Me => Account.Account(Account.LastPlayFabId);
+    static StandIn.Player Me => StandIn.Account(StandIn.LastPlayFabId);
     static PlayerStats Stats => PlayerInfos.Instance.MyStats;
     static string[] Lines(string shown, string name) => shown.Split('\n').Where(l => l.StartsWith(name + ":")).Select(l => l.Substring(name.Length + 1).Trim()).ToArray();
     static int Uses => Me.Inventory.Where(i => i.ItemClass == "Card").Sum(i => i.RemainingUses ?? 0);
@@ -102,7 +102,7 @@ public class ShopTests
     public void ReadyChestOpensOnATap()
     {
         var p = WithCrate(); int before = Uses;
-        int rolls = Account.Catalog(null).Single(c => c.ItemId == Stats.MyCrates[0].CrateId).Container.ResultTableContents.Count;
+        int rolls = StandIn.Catalog(null).Single(c => c.ItemId == Stats.MyCrates[0].CrateId).Container.ResultTableContents.Count;
         StartedAgo(TimeSpan.FromHours(Stats.MyCrates[0].hoursNeedToUnlock) + TimeSpan.FromMinutes(1));
         Assert.Contains("Open", Lines(p.Do("wait 1", "show"), "info_Txt"));
         var crates = Play.One<CratesManagersV2>(); crates.enabled = false; crates.enabled = true;

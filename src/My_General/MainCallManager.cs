@@ -27,8 +27,7 @@ namespace My_General
             if (!System.IO.File.Exists(path))
                 return null;
 
-		    string imagePath = path;  
-		    byte[] imageBytes = System.IO.File.ReadAllBytes (imagePath);  
+		    byte[] imageBytes = System.IO.File.ReadAllBytes (path);  
 		
             // The 2x2 size is a placeholder; LoadImage resizes the texture to the decoded image.
             Texture2D myTexture = new Texture2D(2, 2);
@@ -58,8 +57,7 @@ namespace My_General
             if (!System.IO.File.Exists(path))
                 return null;
 
-            string imagePath = path;
-            byte[] imageBytes = System.IO.File.ReadAllBytes(imagePath);
+            byte[] imageBytes = System.IO.File.ReadAllBytes(path);
 
 
             return imageBytes;

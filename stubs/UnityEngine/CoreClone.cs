@@ -70,7 +70,7 @@ namespace UnityEngine
             for (var t = src.GetType(); t != null && !engineBases.Contains(t) && t != typeof(object) && t != typeof(ValueType); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly || ((int)f.Attributes & 0x80) != 0) continue;
+                    if (f.IsInitOnly || f.IsNotSerialized) continue;
                     if (t.Assembly != core && !f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
                     if (TryCopy(f.FieldType, f.GetValue(src), map, depth, out var v)) f.SetValue(dst, v);
                 }

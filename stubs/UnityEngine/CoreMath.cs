@@ -274,7 +274,7 @@ namespace UnityEngine
         public static void InitState(int seed) => rng = new System.Random(seed);
         public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
         public static float Range(float min, float max) => min + (max - min) * value;
-        public static float value => (float)rng.Next(0, 16777217) / 16777216f;
+        public static float value => rng.Next(0, 16777217) / 16777216f;
         public static Quaternion rotation => Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f));
     }
 }

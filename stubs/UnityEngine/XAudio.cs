@@ -50,7 +50,6 @@ namespace UnityEngine
             get => clip == null || !m_Playing ? 0f : loop && clip.length > 0f ? Elapsed % clip.length : Math.Min(Elapsed, clip.length);
             set => m_Start = (m_Paused ? m_PausedAt : Now) - value / Math.Max(Math.Abs(m_Pitch), 1e-6f);
         }
-        // Non-Unity: the volume heard (listener volume applied unless ignoreListenerVolume; mute gives 0).
         public void Play() => PlayAt(0.0);
         public void Play(ulong delay) => PlayAt(delay / 44100.0);
         void PlayAt(double delay)

@@ -17,7 +17,7 @@ namespace UnityEngine
         public Vector2 pivot { get => m_Pivot; set => m_Pivot = value; }
         public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
         Rect ParentRect => parent is RectTransform p ? p.rect : new Rect(0, 0, 0, 0);
-        Vector2 AnchorSpan { get { var pr = ParentRect; return Vector2.Scale(pr.size, m_AnchorMax - m_AnchorMin); } }
+        Vector2 AnchorSpan => Vector2.Scale(ParentRect.size, m_AnchorMax - m_AnchorMin);
         public Rect rect
         {
             get
@@ -429,14 +429,5 @@ namespace UnityEngine.UI
         public virtual void OnPointerClick(PointerEventData eventData) => ActivateInputField();
         public virtual void OnSubmit(BaseEventData eventData) => DeactivateInputField();
         public override void OnDeselect(BaseEventData eventData) => DeactivateInputField();
-        // Non-Unity: what a user typing TEXT and pressing Enter does (the host's `type` command).
-        public bool Type(string value)
-        {
-            if (!IsActive() || !IsInteractable() || readOnly) return false;
-            isFocused = true;
-            text = value;
-            DeactivateInputField();
-            return true;
-        }
     }
 }
