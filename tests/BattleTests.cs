@@ -223,6 +223,21 @@ public class BattleTests
     }
 
     [Fact]
+    public void ABlastThatKillsAnotherBomberLetsBothDeathsRun()
+    {
+        var p = Booted();
+        var foe = Put("Bomber", Alliances.Player2, new Vector3(1, 0, 0));
+        var bomber = Put("Bomber", Alliances.Player1, Vector3.zero);
+        p.Do("wait 0.2");
+        var trees = new[] { bomber, foe }.Select(u => u.GetComponent<BehaviourTreeOwner>()).ToList();
+        trees.ForEach(t => t.StartBehaviour());
+        KillAll(new[] { bomber.gameObject });
+        Assert.Equal(0f, foe.Health);
+        Assert.All(trees, t => Assert.False(t.isRunning));
+        Assert.False(p.Failed, p.Log);
+    }
+
+    [Fact]
     public void AUnitRalliedThenGoneLeavesTheWarlordMortal()
     {
         var p = Booted();

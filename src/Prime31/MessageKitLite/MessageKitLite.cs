@@ -127,7 +127,8 @@ namespace Prime31.MessageKitLite
 
 			if( _messageTable.TryGetValue( messageType, out receivers ) )
 			{
-				// we invert the loop in case someone decided it was a great idea to remove himself in response to his message received
+				// we walk a copy, as a receiver may post again in response and receivers other than himself may leave the list
+				receivers = new List<IMessageReceiver<U>>( receivers );
 				for( var i = receivers.Count - 1; i >= 0; i-- )
 					receivers[i].onMessageReceived( messageType, param );
 			}
